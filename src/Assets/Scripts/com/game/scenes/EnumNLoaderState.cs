@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace Assets.Scripts.com.game.scenes
+{
+    /// <summary>
+    /// Fade phases of a loader.
+    /// </summary>
+    public enum EnumNLoaderState
+    {
+
+        None,
+
+        FadeIn,
+ 
+        FadeOut
+    
+    }
+
+}
