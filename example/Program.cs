@@ -30,7 +30,8 @@ static class Program
         Console.CancelKeyPress += (s, e) => { e.Cancel = true; steps = 0; };
 
         Player.Start(first);
-        for (int frame = 0; frame < steps; frame++)
+        int frame = 0;
+        for (; frame < steps; frame++)
         {
             TouchScreenKeyboard keyboard = Player.OpenKeyboard;
             if (keyboard != null && typed.TryDequeue(out string line)) Player.TypeIntoKeyboard(line);
@@ -38,5 +39,6 @@ static class Program
             Thread.Sleep(33);
         }
         Player.Quit();
+        Console.WriteLine("[player] stopped after " + frame + " frames");
     }
 }

@@ -29,19 +29,17 @@ public class DropDownMenuClass : MonoBehaviour {
     public GameObject HeaderText;
 
     /// <summary>
-    /// Sets the header text and picks the country whose row name equals the title. AddRow fills
-    /// Rows and countries together, so index i matches in both. If no row matches, the selection is
-    /// left unchanged.
+    /// Picks the country of the row whose object name equals the title and shows its name in the
+    /// header. AddRow fills Rows and countries together, so index i matches in both. If no row
+    /// matches, the selection is left unchanged.
     /// </summary>
     public void SetSelectedCountryText(string title)
     {
-        // Looks up "Header" by name each time instead of using the cached HeaderText.
-        NUnityUtils.GetChildFromParent(gameObject, "Header").GetComponent<TextMesh>().text = title;
         for (int i = 0; i < Rows.Count; i++)
         {
             if (Rows[i].name == title)
             {
-                selection = countries[i];
+                SetSelectedCountry(countries[i].GetId(), countries[i].GetName());
             }
         }
     }

@@ -9,7 +9,6 @@ using UnityEngine;
 using Scripts.com.game.rentevel.data;
 using Assets.Scripts.com.dravazo.framewok.components.scene;
 using Scripts.com.game.trivia_engine.configuration;
-using Scripts.com.game.rentevel.data.geography;
 using Scripts.com.game.rentevel.database;
 using Scripts.com.game.rentevel.database.game_data;
 using System.Collections.Generic;
@@ -101,20 +100,17 @@ namespace Scripts.com.game.rentevel
                         string g5_AWS = string.Empty; string g6_AWS = string.Empty;
                         string g7_AWS = string.Empty; string g8_AWS = string.Empty;
 
-                        TV_Database.Instance.GameData.GetDataStreamInString_AWS(mSheetName_Spectrum, out  dataStringStream_AWS, out dataByteSize_AWS, out  g1_AWS, out  g2_AWS, out  g3_AWS, out  g4_AWS, out  g5_AWS, out  g6_AWS, out  g7_AWS, out  g8_AWS);
+                        TV_Database.Instance.GameData.GetDataStreamInString_AWS(mSheetName_Spectrum, out  dataStringStream_AWS, out dataByteSize_AWS, out  g1_AWS, out  g2_AWS, out  g3_AWS, out  g4_AWS, out  g5_AWS, out  g6_AWS, out  g7_AWS);
 
                         // The history uses the mCurrent fields set in OnEnd_TriviaGame. For one
                         // game they hold the same values as the stored confirmation fields.
                         this.AddToScoreHistory(this.mCurrentGama, this.mCurrentLevel, this.mCurrentScoreGained, this.mCurrentStarsWinned);
 
 
-                        // Same 2 s delay before asking for the ranking as in the doctor path.
-                        WrapperReference.CreateCallbackTimer(2000, () =>
-                        {
-                            (TV_Database.Instance).DB_GetHighscore("doctores", "usuario", TV_StaticSettings.UserData.UserCategory, TV_StaticSettings.CurrentCountry.GetId(), this.OnGetHighscore);
-                        });
-
                         this.ShowScorecard(this.mLevel, mConfirmationStored_Score, (int)old_total_score, mConfirmationStored_StarsWinned, this.mConfirmationStored_SheetNameSpectrum);
+
+                        // As in the doctor path, the save's answer asks for the ranking.
+                        this.SaveProgressToDatabase((int)old_total_score, dataStringStream);
 
 
 

@@ -205,7 +205,7 @@ namespace Scripts.com.game.rentevel
 
 
             // On Finish Processing Questions
-            if (questionGroupForGame.Count > 0)
+            if (questionGroupForGame.Questions != null && questionGroupForGame.Count > 0)
             {
                 this.OnGetQuestionsFromDatabase(questionGroupForGame);
             }
@@ -240,7 +240,7 @@ namespace Scripts.com.game.rentevel
             bool isNewQGFound = false;
             questionGroupForGame = dtTV_QuestionGroup.Empty;
             List<dtTV_SpectrumQuestions> spectrumQuestions = NPersistence_Manager.Instance.General.SpectrumQuestions;
-            for (int i = 0; i < spectrumQuestions.Count; i++)
+            for (int i = 0; spectrumQuestions != null && i < spectrumQuestions.Count; i++)
             {
                 dtTV_SpectrumQuestions specQ = spectrumQuestions[i];
                 if (specQ.Spectrum == this.mSheetName_Spectrum)
@@ -583,19 +583,16 @@ namespace Scripts.com.game.rentevel
 
                         // Only the call's side effects are used; the out values are not read
                         // afterwards.
-                        TV_Database.Instance.GameData.GetDataStreamInString_AWS(mSheetName_Spectrum, out dataStringStream, out dataByteSize, out g1, out g2, out g3, out g4, out g5, out g6, out g7, out g8);
+                        TV_Database.Instance.GameData.GetDataStreamInString_AWS(mSheetName_Spectrum, out dataStringStream, out dataByteSize, out g1, out g2, out g3, out g4, out g5, out g6, out g7);
 
                         // Calculate total score of game
                         old_total_score = TV_Database.Instance.GameData.Calculate_TotalScoreOfGame();
 
-                        // The top-ten request waits 2 s after the save calls above are issued, so
-                        // the ranking can include this result.
-                        WrapperReference.CreateCallbackTimer(2000, () =>
-                            {
-                                (TV_Database.Instance).DB_GetHighscore("doctores", "usuario", TV_StaticSettings.UserData.UserCategory, TV_StaticSettings.CurrentCountry.GetId(), this.OnGetHighscore);
-                            });
-
                         this.ShowScorecard(this.mLevel, (int)the_score, (int)old_total_score, starsWinned, this.mSheetName_Spectrum);
+
+                        // The save's answer (OnSaveGameData) asks for the top ten, so the ranking
+                        // includes this result; the scorecard is shown first to take it.
+                        this.SaveProgressToDatabase((int)old_total_score, TV_Database.Instance.GameData.GetDataStreamInString(this.mSheetName_Spectrum));
 
                         // Analytics email content
                         string subject = "[Mensaje Automático] Estadística del Doctor: " + TV_StaticSettings.UserData.Name + " " + TV_StaticSettings.UserData.LastName + " en el Nivel: " + ((EnumTV_GameLevel)(byte)this.mLevel).ToString() + " en la Gama: " + this.mSheetName_Spectrum.ToString();
@@ -638,6 +635,8 @@ namespace Scripts.com.game.rentevel
                         {
                             toSendList.Add(TV_StaticSettings.UserData.Email_4);
                         }
+
+                        NCommon.SendEmailToGmail("game.reports@mail.example", "YOUR_EMAIL_PASSWORD", subject, message, toSendList.ToArray());
 
                         break;
                     }
@@ -727,13 +726,13 @@ namespace Scripts.com.game.rentevel
         }
 
         /// <summary>
-        /// Offline status requests the ranking at once. Otherwise it waits 2 s, as after saving in
-        /// OnEnd_TriviaGame.
+        /// Offline status requests the ranking at once. Otherwise it waits 2 s, so the ranking can
+        /// include the saved result.
         /// </summary>
         private void OnSaveGameData(bool result)
         {
             WrapperReference.Log("DB_SaveGameData was success: " + result);
-            if (TV_StaticSettings.ConnectionStatus == NServer.EnumNServerStatus.Offline)
+            if (TV_StaticSettings.ConnectionStatus == EnumTV_ConnectionStatus.Persistence)
             {
                 (TV_Database.Instance).DB_GetHighscore("doctores", "usuario", TV_StaticSettings.UserData.UserCategory, TV_StaticSettings.CurrentCountry.GetId(), this.OnGetHighscore);
             }
@@ -748,7 +747,8 @@ namespace Scripts.com.game.rentevel
 
         private void OnGetHighscore(bool result, dtTV_DBUserScore[] scores)
         {
-            this.UpdateRanking(scores);
+            if (result)
+                this.UpdateRanking(scores);
         }
 
         /// <summary>
@@ -761,12 +761,13 @@ namespace Scripts.com.game.rentevel
         }
 
         /// <summary>
-        /// Draws a fresh random subset from the untouched original group. The subgroup choice from
-        /// the first load is kept.
+        /// Draws a fresh sub-group and random subset from the untouched original group, as the
+        /// first load does.
         /// </summary>
         private void RestartGame()
         {
             this.mTemporalQG = this.mOriginalQG.Clone();
+            this.mTemporalQG.ChooseRandomlySubGroup();
             if (!TV_StaticSettings.IsPlayingOffline)
             {
                 this.mTemporalQG.ChooseRandomly(TV_StaticSettings.InitialConfiguration.QuestionsByLevel);
@@ -776,9 +777,12 @@ namespace Scripts.com.game.rentevel
                 this.mTemporalQG.ChooseRandomly(6);
             }
 
-            // The total time is reset to 0 and not summed again, so time left earns no score on a
-            // retried level, and the maximum has no time part.
+            // The total time is summed again over the new questions.
             this.mTotalTimeToPlay = 0F;
+            for (int i = 0; i < mTemporalQG.Questions.Count; i++)
+            {
+                mTotalTimeToPlay += mTemporalQG.Questions[i].TimeToAnswer;
+            }
             this.mTriviaComponent.Reset();
             this.mTriviaComponent.StartTrivia(ref this.mTemporalQG);
 
@@ -850,11 +854,12 @@ namespace Scripts.com.game.rentevel
 
         /// <summary>
         /// The inverse of ParseSpectrumEnumToSheetName: "gama_12" → substring from 5 → "12" → enum
-        /// value 12. Names without a numeric suffix throw.
+        /// value 12. A column name such as "gama_12_data" gives 12 too. Names without a numeric
+        /// suffix throw.
         /// </summary>
         public static EnumTV_Spectrum ParseSpectrumSheetNameToEnum(string sheetName)
         {
-            return (EnumTV_Spectrum)int.Parse(sheetName.Substring(5));
+            return (EnumTV_Spectrum)int.Parse(sheetName.Substring(5).Split('_')[0]);
         }
 
         public static string ParseSpectrumEnumToSheetName(EnumTV_Spectrum spectrum)

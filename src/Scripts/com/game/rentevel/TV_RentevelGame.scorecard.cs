@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Scripts.com.game.rentevel.data;
-using Scripts.com.game.rentevel.data.geography;
 using Assets.Scripts.com.dravazo.framewok.core.kernel.sceneManager;
 using Scripts.com.game.trivia_engine.configuration;
 using Scripts.com.game.rentevel;

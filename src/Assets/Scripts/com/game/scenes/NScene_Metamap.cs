@@ -991,14 +991,14 @@ namespace Assets.Scripts.com.game.scenes {
 		private void SetSeeenNotifications() {
 			//this method is to change the status of the notifications to seen
 			for(int i = 0; i < NotificationsIdList.Count; i++) {
-				TV_Database.Instance.DB_SetSeenNotification(TV_StaticSettings.UserData.IdDoctor);
+				TV_Database.Instance.DB_SetSeenNotification(NotificationsIdList[i]);
 			}
 		}
 		
 		private void CheckForNewNotifications(bool arg1, dtTV_DBNotSeenNotif[] arg2) {
 			// Only the first record of the reply is read. A count of 0 leaves the badge and the
 			// list unchanged.
-			if (arg2[0].UnwatchedNotifications != 0) {//has unwatched notifications
+			if (arg1 && arg2[0].UnwatchedNotifications != 0) {//has unwatched notifications
 				// If the unseen count has not changed, the badge only pulses. A different count
 				// updates the badge and reloads the whole list from the server.
 				if(notSeenNotifications == arg2[0].UnwatchedNotifications) {//if has the same unwatched notifications just animate the numerito
@@ -1315,7 +1315,7 @@ namespace Assets.Scripts.com.game.scenes {
 			mPlace.GetComponent<TextMesh>().text = myPlaceInTable.ToString();
 			mScore.GetComponent<TextMesh>().text = myScore.ToString();
 			string name;
-			if(TV_StaticSettings.UserData.Sex == EnumTV_Sex.Male) {
+			if(TV_StaticSettings.UserData.Sex == EnumTV_UserSex.Male) {
 				name = "Dr. ";
 			}
 			else {

@@ -47,6 +47,7 @@ namespace Assets.Scripts.com.game.scenes
             {
                 dropdownmenu.AddRow(Countries[i]);
             }
+            dropdownmenu.ComputeRowsLocalPositions();
 
 			mCurrentState = EnumTV_TestState.Init;
 		}

@@ -1,6 +1,5 @@
 using Assets.Scripts.com.dravazo.framewok.core;
 using Assets.Scripts.com.dravazo.framework.utils;
-using Assets.Scripts.com.dravazo.framework.utils.debug;
 using Assets.Scripts.com.dravazo.framework.utils.system.callbackTimer;
 using Assets.Scripts.com.dravazo.framewok.core.events;
 using Assets.Scripts.com.dravazo.framewok.core.kernel.sceneManager;

@@ -1,8 +1,5 @@
 using Scripts.com.game.trivia_engine;
-using Scripts.com.game.trivia_engine.questions;
 using Assets.Scripts.com.dravazo.framework.modules;
-using Assets.Scripts.com.dravazo.framewok.props;
-using Assets.Scripts.com.dravazo.framework.modules.resources_manager.props;
 using Scripts.com.game.trivia_engine.minigames.normal;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using Assets.Scripts.com.dravazo.framewok.core;
 using Assets.Scripts.com.dravazo.framewok.core.system.storage;
-using Assets.Scripts.com.dravazo.framewok.data.configuration;
 using Assets.Scripts.com.dravazo.framewok.utils;
 using System;
 using System.Collections.Generic;
@@ -569,6 +568,18 @@ namespace Scripts.com.game.rentevel.persistence
 			}
 
 			UnityEngine.Debug.Log("AWS_ForceSaveSpectrumToDB");
+
+			// The service keeps each spectrum as its hex blob, which carries the same level data as
+			// the lists, next to the user's total score.
+			int totalScore = 0;
+			for (int i = 0; i < mGeneral.UserGameData.Length; i++)
+			{
+				if (mGeneral.UserGameData[i].UserName == userName)
+				{
+					totalScore = mGeneral.UserGameData[i].TotalScore;
+				}
+			}
+			TV_Database.Instance.DB_SaveGameData(TV_StaticSettings.SHEET_USER_DATABASE, userName, TV_RentevelGame.GetColNameDatabaseFromSpectrum(spectrumData.Spectrum), totalScore, TV_DatabaseGameData.GetHexDataFromSpectrumData(spectrumData), null);
 		}
 
 		/// <summary>

@@ -3,18 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Assets.Scripts.com.dravazo.framewok.core;
-using Assets.Scripts.com.dravazo.framewok.components.serialization.data;
-using Assets.Scripts.com.dravazo.framewok.core.animation;
-using Assets.Scripts.com.dravazo.framewok.core.enums;
-using Assets.Scripts.com.dravazo.framewok.core.extensions;
 using Assets.Scripts.com.dravazo.framewok.core.kernel;
 using Assets.Scripts.com.dravazo.framewok.core.kernel.sceneManager;
 using Assets.Scripts.com.dravazo.framewok.core.kernel.sceneManager.data;
-using Assets.Scripts.com.dravazo.framewok.core.kernel.notifications;
 using Assets.Scripts.com.dravazo.framewok.core.math;
 using Assets.Scripts.com.dravazo.framewok.components.animation;
-using Assets.Scripts.com.dravazo.framewok.core.mvc;
-using Assets.Scripts.com.dravazo.framewok.core.math.data;
 using Assets.Scripts.com.dravazo.framewok.utils;
 
 using Scripts.com.game.trivia_engine.data;
@@ -262,9 +255,8 @@ namespace Scripts.com.game.trivia_engine.configuration
 			{
 				for ( int i = 0 ; i < difference ; i ++ )
 				{
-					// The upper bound Count-1 is passed so the index stays inside the list, on the
-					// assumption that NMath.Random includes its upper bound.
-					Questions.RemoveAt(NMath.Random(0 , Questions.Count-1));
+					// NMath.Random excludes its upper bound, so Count keeps the index inside the list.
+					Questions.RemoveAt(NMath.Random(0 , Questions.Count));
 				}
 			}			
 		}

@@ -275,8 +275,9 @@ namespace Assets.Scripts.com.dravazo.framewok.core {
             string lText = M_LogStringBuilder.ToString();
             string lTextToDebugConsole = "<b>Log: </b>" + lText;
 
-            // Log writes only to the in-game console, unlike LogWarning and LogError, which also
-            // write to the Unity console.
+            // Like LogWarning and LogError, Log writes to the Unity console and the in-game console.
+            UnityEngine.Debug.Log(lTextToDebugConsole);
+
             if (M_AppRT != null && M_AppRT.DebugConsole != null) {
                 M_AppRT.DebugConsole.Log(lText, lTextToDebugConsole);
             }

@@ -121,6 +121,8 @@ namespace Assets.Scripts.com.dravazo.framewok.gui_components {
 				}
 				
 				mTextMesh.text = t;
+				// The text without its tags is what GetTextSize measures.
+				mCommandReader.ProcessText(t, out mProcessedText);
 			}
 			get { return mTextMesh.text; }
 		}

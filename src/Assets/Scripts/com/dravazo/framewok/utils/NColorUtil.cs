@@ -83,19 +83,25 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
         /// </summary>
         public static Color ColorAverage(params Color[] colors)
         {
-            byte R = 0x00;
-            byte G = 0x00;
-            byte B = 0x00;
-            byte A = 0x00;
+            float R = 0f;
+            float G = 0f;
+            float B = 0f;
+            float A = 0f;
 
             int colorCount = colors.Length;
 
-            ColorAdd(ref R, ref G, ref B, ref A, colors);
+            for (int i = 0; i < colorCount; i++)
+            {
+                R += colors[i].r;
+                G += colors[i].g;
+                B += colors[i].b;
+                A += colors[i].a;
+            }
 
             if (colorCount == 0)
                 colorCount = 1;
 
-            return new Color(R / colorCount, R / colorCount, R / colorCount, R / colorCount);
+            return new Color(R / colorCount, G / colorCount, B / colorCount, A / colorCount);
         }
 
     }

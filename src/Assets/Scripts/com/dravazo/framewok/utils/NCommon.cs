@@ -15,7 +15,7 @@ using UnityEngine;
 
 namespace Assets.Scripts.com.dravazo.framewok.utils
 {
-    public class NCommon
+    public static class NCommon
     {
         /// <summary>
         /// Format string that writes a byte as two lowercase hexadecimal digits
@@ -58,7 +58,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
                         fTxt += txt_sep[w];
                         if (w != txt_sep.Length - 1)
                         {
-                            fTxt += "20%";
+                            fTxt += "%20";
                         }
                     }
                 }
@@ -907,7 +907,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
             return DataToFormatString(ms.GetBuffer(), format);
         }
 
-        public static string DataToFormatString(byte[] data, string format)
+        public static string DataToFormatString(this byte[] data, string format)
         {
             StringBuilder sb = new StringBuilder(data.Length * 2);
 
@@ -921,7 +921,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
             return sb.ToString();
         }
 
-        public static byte[] HexaStringToByteArray(string hex_string)
+        public static byte[] HexaStringToByteArray(this string hex_string)
         {
             int length = hex_string.Length;
             byte[] bytes = new byte[length >> 1];
@@ -979,9 +979,8 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
 
             try
             {
-                smtpClient.Send(mail);
-
-                isSend = true;
+                // There is no mail service here: the message is only logged and counts as not sent.
+                WrapperReference.Log("NCommon::SendEmailToGmail> No mail service; not sent to " + string.Join(", ", to) + ": " + subject);
             }
             catch (Exception e)
             {

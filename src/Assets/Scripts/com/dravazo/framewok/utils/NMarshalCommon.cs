@@ -118,7 +118,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
         }
 
         public static byte[] GetByteArrayFromStruct<TStruct>(
-            TStruct structObject, out bool hasError
+            this TStruct structObject, out bool hasError
             )
             where TStruct : struct
         {
@@ -148,7 +148,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
             return data;
         }
 
-        public static TStruct GetStructFromByteArray<TStruct>(byte[] data)
+        public static TStruct GetStructFromByteArray<TStruct>(this byte[] data)
             where TStruct : struct
         {
             object result = null;

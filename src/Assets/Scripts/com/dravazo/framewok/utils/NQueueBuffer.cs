@@ -33,7 +33,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils {
 		/// removing it.
 		/// </summary>
 		public void Update(float dt){
-			for(int cnt = 0; cnt < mInternalBuffer.Count; cnt++){
+			while(mInternalBuffer.Count > 0){
 				// Always takes the head element, so listeners receive items in the order they were
 				// pushed.
 				T current = mInternalBuffer[0];

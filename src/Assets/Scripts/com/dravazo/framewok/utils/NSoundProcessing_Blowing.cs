@@ -45,6 +45,24 @@ namespace Assets.Scripts.com.dravazo.framewok.utils {
 		private NInterval<bool> mITime;
 
 		public NSoundProcessing_Blowing(GameObject go_parent){
+			mGO_Parent = go_parent;
+			mCurrentMicrophoneDevice = Microphone.devices[0];
+
+			// The source plays the looping microphone clip muted, so its samples can be read
+			// without being heard.
+			mAudioSource = mGO_Parent.AddComponent<AudioSource>();
+			mAudioSource.clip = Microphone.Start(mCurrentMicrophoneDevice, true, BUFFER_IN_SECONDS, FREQUENCY);
+			mAudioSource.loop = true;
+			mAudioSource.mute = true;
+			mAudioSource.Play();
+
+			mSamples = new float[SAMPLECOUNT];
+			mSpectrum = new float[SAMPLECOUNT];
+			mDb_Values = new List<float>();
+			mPitch_Values = new List<float>();
+
+			mITime = new NInterval<bool>(BUFFER_IN_SECONDS * 1000);
+			mITime.AddEventListener(NIntervalEvent.END_INTERVAL, OnEndInterval);
 		}
 
 		public bool IsBlowing{ get{ return mIsBlowing; } }

@@ -400,11 +400,12 @@ namespace Assets.Scripts.com.dravazo.framewok.utils {
 
 			//Read property count
 			stream.Read(bytes, 0, SO_INT);
-			mPropertyCount = System.BitConverter.ToInt32(bytes, 0);
+			int streamCount = System.BitConverter.ToInt32(bytes, 0);
+			mPropertyCount += streamCount;
 
 			// Fields must be read in exactly the order GetMemoryStream writes them, because none
 			// of them carry a tag.
-			for(int cnt = 0; cnt < mPropertyCount; cnt++){
+			for(int cnt = 0; cnt < streamCount; cnt++){
 				dtNStreamFileNode theNode = dtNStreamFileNode.Empty;
 
 				//Read size of property
@@ -606,8 +607,8 @@ namespace Assets.Scripts.com.dravazo.framewok.utils {
 					} break;
 				}
 
-				// Nodes are appended, so loading into a store that already has entries keeps them.
-				// mPropertyCount is set to the stream's count, not to the combined total.
+				// Nodes are appended, so loading into a store that already has entries keeps them;
+				// mPropertyCount counts both.
 				mObjectsToSave.Add(theNode);
 			}
 
@@ -658,7 +659,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils {
 						case EnumNStreamFileType.Short: bytes = System.BitConverter.GetBytes((short) theNode.Data); break;
 						// No byte overload exists, so the value widens to short and two bytes are
 						// written, matching SO_CHAR.
-						case EnumNStreamFileType.Byte: bytes = System.BitConverter.GetBytes((byte) theNode.Data); break;
+						case EnumNStreamFileType.Byte: bytes = System.BitConverter.GetBytes((short)(byte) theNode.Data); break;
 						case EnumNStreamFileType.ByteArray: bytes = (byte[])theNode.Data;break;
 						case EnumNStreamFileType.Struct: bytes = (byte[])theNode.Data; break;
 

@@ -4,9 +4,6 @@ using Scripts.com.game.trivia_engine.configuration;
 using Scripts.com.game.rentevel.persistence;
 using Scripts.com.game.rentevel.data;
 using Assets.Scripts.com.dravazo.framework;
-using Assets.Scripts.com.dravazo.framework.services;
-using Scripts.com.game.rentevel.popup;
-using Assets.Scripts.com.dravazo.framework.assets;
 using Assets.Scripts.com.dravazo.framewok.utils;
 
 namespace Scripts.com.game.rentevel.database.game_data

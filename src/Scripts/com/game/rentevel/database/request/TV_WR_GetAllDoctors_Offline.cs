@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Assets.Scripts.com.dravazo.framework.modules;
 using Assets.Scripts.com.dravazo.framework;
-using Assets.Scripts.com.dravazo.framework.services;
 using Scripts.com.game.rentevel.database.game_data;
 using Assets.Scripts.com.dravazo.framewok.utils;
 using Assets.Scripts.com.dravazo.framewok.modules.google_api;
@@ -42,6 +41,7 @@ namespace Scripts.com.game.rentevel.database.request
             {
                 wwwResponseText = wwwResponseText.Remove(wwwResponseText.Length - 1, 1);
             }
+            isSuccessful = isSuccessful && !string.IsNullOrEmpty(wwwResponseText);
 
             if (isSuccessful)
             {

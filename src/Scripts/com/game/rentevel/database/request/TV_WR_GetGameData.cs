@@ -1,7 +1,6 @@
 using System;
 using Assets.Scripts.com.dravazo.framework.modules;
 using Assets.Scripts.com.dravazo.framework;
-using Assets.Scripts.com.dravazo.framework.services;
 using Scripts.com.game.rentevel.database.game_data;
 using Assets.Scripts.com.dravazo.framewok.utils;
 using Assets.Scripts.com.dravazo.framewok.core;

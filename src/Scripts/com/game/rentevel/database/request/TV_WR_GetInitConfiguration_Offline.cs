@@ -26,12 +26,12 @@ namespace Scripts.com.game.rentevel.database.request
         private void OnResponseCallback(bool isSuccessful, string wwwResponseText)
         {
             // A response wrapped in double quotes has one quote removed from each end before
-            // parsing. This runs before the success check, so an empty response text fails on the
-            // index even when the request failed.
-            if (wwwResponseText[0] == '"')
+            // parsing; an empty response counts as a failed request.
+            if (!string.IsNullOrEmpty(wwwResponseText) && wwwResponseText[0] == '"')
                 wwwResponseText = wwwResponseText.Remove(0, 1);
-            if (wwwResponseText[wwwResponseText.Length - 1] == '"')
+            if (!string.IsNullOrEmpty(wwwResponseText) && wwwResponseText[wwwResponseText.Length - 1] == '"')
                 wwwResponseText = wwwResponseText.Remove(wwwResponseText.Length - 1, 1);
+            isSuccessful = isSuccessful && !string.IsNullOrEmpty(wwwResponseText);
 
             if (isSuccessful)
             {

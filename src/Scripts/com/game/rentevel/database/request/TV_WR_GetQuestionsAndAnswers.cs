@@ -52,13 +52,12 @@ namespace Scripts.com.game.rentevel.database.request
                 for (int i = 0; i < rootData.Length; i++)
                 {
                     JsonData record_data = rootData[i];
-                    // Keys are lower-cased before lookup, so the lower-case constants above match
-                    // sheet headers in any case.
-                    NDynamicObject parameters = NCommon.GetParameters(rawDataKeyToLower: true, raw_data: record_data.ToString());
+                    // Keys must match the lower-case constants above; all values are kept as strings.
+                    NDynamicObject parameters = NCommon.GetParameters(true, record_data.ToString());
 
                     question_group.AddQuestion( question            : parameters.ReadAndForceCast<string>(M_QUESTION_ID),
                                                 answers             : ParseAnswers(parameters),
-                                                indexCorrectAnswer  : int.Parse(    parameters.ReadAndForceCast<string>(M_CORRECT_INDEX)    ),
+                                                correctIndex        : int.Parse(    parameters.ReadAndForceCast<string>(M_CORRECT_INDEX)    ),
                                                 timeToAnswer        : float.Parse(  parameters.ReadAndForceCast<string>(M_TIME_TO_ANSWER)   ),
                                                 sub_group           : int.Parse(    parameters.ReadAndForceCast<string>(M_SUB_GROUP)        ),
                                                 type                : EnumTV_QuestionType.Normal

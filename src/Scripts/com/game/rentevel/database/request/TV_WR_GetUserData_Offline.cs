@@ -30,10 +30,11 @@ namespace Scripts.com.game.rentevel.database.request
 
         private void OnResponseCallback(bool isSuccessful, string wwwResponseText)
         {
-            if (wwwResponseText[0] == '"')
+            if (!string.IsNullOrEmpty(wwwResponseText) && wwwResponseText[0] == '"')
                 wwwResponseText = wwwResponseText.Remove(0, 1);
-            if (wwwResponseText[wwwResponseText.Length-1] == '"')
+            if (!string.IsNullOrEmpty(wwwResponseText) && wwwResponseText[wwwResponseText.Length-1] == '"')
                 wwwResponseText = wwwResponseText.Remove(wwwResponseText.Length - 1, 1);
+            isSuccessful = isSuccessful && !string.IsNullOrEmpty(wwwResponseText);
 
             if (isSuccessful)
             {

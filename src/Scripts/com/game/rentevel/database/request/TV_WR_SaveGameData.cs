@@ -2,8 +2,6 @@ using Assets.Scripts.com.dravazo.framework.modules;
 using Assets.Scripts.com.dravazo.framewok.core;
 using Assets.Scripts.com.dravazo.framewok.modules.google_api;
 using Assets.Scripts.com.dravazo.framewok.utils;
-using Google.GData.Client;
-using Google.GData.Spreadsheets;
 using System;
 
 namespace Scripts.com.game.rentevel.database.request

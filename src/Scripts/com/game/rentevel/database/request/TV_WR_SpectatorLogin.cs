@@ -24,12 +24,11 @@ namespace Scripts.com.game.rentevel.database.request
 
         private void OnResponseCallback(bool isSuccessful, string wwwResponseText)
         {
-            // The response is parsed before the success check, so parsing runs even on a failed
-            // request.
-            NDynamicObject parameters = NCommon.GetParameters(wwwResponseText);
+            isSuccessful = isSuccessful && !string.IsNullOrEmpty(wwwResponseText);
 
             if (isSuccessful)
             {
+                NDynamicObject parameters = NCommon.GetParameters(wwwResponseText);
                 // The server can report a failed login inside a successful request; both cases
                 // reach the caller as false with null data.
                 bool login_success = parameters.Read<bool>("success");

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 
 using Assets.Scripts.com.dravazo.framewok.core;
-using Assets.Scripts.com.dravazo.framewok.core.math.data;
 using Assets.Scripts.com.dravazo.framewok.core.kernel;
 using Assets.Scripts.com.dravazo.framewok.gui_components;
 using Assets.Scripts.com.dravazo.framewok.components.animation;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Assets.Scripts.com.dravazo.framewok.components.confabulator;
 using Assets.Scripts.com.dravazo.framewok.core.kernel.sceneManager.data;
 using Scripts.com.game.trivia_engine.configuration;
 using Assets.Scripts.com.dravazo.framewok.core.math;

@@ -53,7 +53,7 @@ namespace Assets.Scripts.com.dravazo.framewok.components.scene
             // Focus and pause events are mapped to enum values so the runtime gets one value per
             // event instead of a raw flag.
             NApplicationFocusEvent eApplication = NApplicationFocusEvent.None;
-            eApplication = (focusStatus) ? NApplicationFocusEvent.Focus : NApplicationFocusEvent.LostFocus;
+            eApplication = (focusStatus) ? NApplicationFocusEvent.InFocus : NApplicationFocusEvent.FocusOut;
 
             // Unity can send focus before the runtime exists, so the event is dropped rather than
             // dereferencing null.
@@ -70,7 +70,7 @@ namespace Assets.Scripts.com.dravazo.framewok.components.scene
         void OnApplicationPause(bool pauseStatus)
         {            
             NApplicationPauseEvent ePuse = NApplicationPauseEvent.None;
-            ePuse = (pauseStatus) ? NApplicationPauseEvent.OnPause : NApplicationPauseEvent.OnUnpause;
+            ePuse = (pauseStatus) ? NApplicationPauseEvent.InPause : NApplicationPauseEvent.Playing;
 
             if (NAppRuntime.AppRuntime != null)
             {
@@ -91,7 +91,9 @@ namespace Assets.Scripts.com.dravazo.framewok.components.scene
 
         void Update()
         {
-            if (NAppRuntime.AppRuntime != null)
+            // Only the runtime's main app scene drives it, so a loader scene's own root does not
+            // advance it a second time in the same frame.
+            if (NAppRuntime.AppRuntime != null && NAppRuntime.AppRuntime.MainAppScene == this)
             {
                 // Frame time is passed on so the runtime never reads Time itself.
                 NAppRuntime.AppRuntime.Update(Time.deltaTime);
@@ -100,7 +102,7 @@ namespace Assets.Scripts.com.dravazo.framewok.components.scene
 
         void LateUpdate()
         {
-            if (NAppRuntime.AppRuntime != null)
+            if (NAppRuntime.AppRuntime != null && NAppRuntime.AppRuntime.MainAppScene == this)
             {
                 NAppRuntime.AppRuntime.LateUpdate(Time.deltaTime);
             }

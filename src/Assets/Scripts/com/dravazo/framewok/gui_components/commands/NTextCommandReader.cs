@@ -198,10 +198,10 @@ namespace Assets.Scripts.com.dravazo.framewok.gui_components.commands
                                 // the space before the properties.
                                 i = i + 1;
                                 command = singleCommand;
-                                // Tags with properties keep looping to collect everything up to
-                                // '>' as the value. For example, <color color="blue"> gives the
-                                // value color="blue".
-                                loop = singleCommand.HasProperties;
+                                // Opening tags with properties keep looping to collect everything
+                                // up to '>' as the value. For example, <color color="blue"> gives
+                                // the value color="blue". A closing tag ends at its '>'.
+                                loop = singleCommand.HasProperties && text[i - 1] != '>';
                                 hasProperties = loop;
                                 break;
                             }

@@ -1,6 +1,7 @@
 using System;
 using Assets.Scripts.com.dravazo.framework.modules;
 using Assets.Scripts.com.dravazo.framewok.core.events;
+using Assets.Scripts.com.dravazo.framewok.core.kernel.sceneManager;
 using Assets.Scripts.com.dravazo.framewok.core.kernel.sceneManager.data;
 
 namespace Assets.Scripts.com.dravazo.framewok.modules.google_api

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Assets.Scripts.com.dravazo.framework.core.kernel;
 using Assets.Scripts.com.dravazo.framewok.core;
-using Assets.Scripts.com.dravazo.framework.core.kernel.linq;
 
 
 namespace Assets.Scripts.com.dravazo.framewok.modules.google_api
@@ -74,9 +73,6 @@ namespace Assets.Scripts.com.dravazo.framewok.modules.google_api
 		/// </summary>
 		internal void Connect( string password, Action<bool> onConnectedCallback )
 		{
-			// A call made during validation reaches the else branch and fires the pending callback
-			// with true, then clears it, so the first caller's callback never receives the real
-			// result.
 			if ( !mConnectedSuccesfully && !mValidatingCredentials )
 			{
 				mValidatingCredentials = true;
@@ -108,9 +104,8 @@ namespace Assets.Scripts.com.dravazo.framewok.modules.google_api
 			else
 			{
 				WrapperReference.Log("NGoogle_Spreadsheet::Connect> Already connected.");
-				if ( mOnConnectedCallback != null )
-					mOnConnectedCallback( true );
-				mOnConnectedCallback = null;
+				if ( onConnectedCallback != null )
+					onConnectedCallback( true );
 			}
 		}
 

@@ -69,12 +69,15 @@ namespace Assets.Scripts.com.dravazo.framewok.utils.updatablePersistence
 
         public void Update(float dt)
         {
-            // Walks keys by index; an object may remove itself inside its Update.
+            // Walks keys by index; an object that removes itself inside its Update steps the
+            // index back, so the next one is not skipped.
             for (int i = 0; i < mDict_PersistenceObject.Keys.Count; i++)
             {
                 string identifier = mDict_PersistenceObject.Keys.ElementAt(i);
                 INUpdatablePersistenceObject obj = mDict_PersistenceObject[identifier];
                 obj.Update(dt);
+                if (!mDict_PersistenceObject.ContainsKey(identifier))
+                    i--;
             }
         }
 

@@ -121,43 +121,46 @@ public class NBaseScene
 	{
 		switch (functionality)
 		{
-			// The event and the flag change together, so Update and the event list are adjusted in
-			// the same call.
+			// Only the event changes here; the flags are rebuilt below.
 			case EnumNSceneFunctionalities.OnTouchCollider_Pressed:
 			{
 				mOnTouchCollider_Pressed -= target;
-				mSceneFuncs ^= EnumNSceneFunctionalities.OnTouchCollider_Pressed;
 				break;
 			}
 
 			case EnumNSceneFunctionalities.OnTouchCollider_Moved:
 			{
 				mOnTouchCollider_Moved -= target;
-				mSceneFuncs ^= EnumNSceneFunctionalities.OnTouchCollider_Moved;
 				break;
 			}
 
 			case EnumNSceneFunctionalities.OnTouchCollider_Stationary:
 			{
 				mOnTouchCollider_Stationary -= target;
-				mSceneFuncs ^= EnumNSceneFunctionalities.OnTouchCollider_Stationary;
 				break;
 			}
 
 			case EnumNSceneFunctionalities.OnTouchCollider_Release:
 			{
 				mOnTouchCollider_Release -= target;
-				mSceneFuncs ^= EnumNSceneFunctionalities.OnTouchCollider_Release;
 				break;
 			}
 
 			case EnumNSceneFunctionalities.OnTouchCollider_Invalid:
 			{
 				mOnTouchCollider_Invalid -= target;
-				mSceneFuncs ^= EnumNSceneFunctionalities.OnTouchCollider_Invalid;
 				break;
 			}
 		}
+
+		// A kind stays on while it has a listener left. Kinds share bits (Stationary = Pressed |
+		// Moved), so every kind with listeners sets its bits again.
+		mSceneFuncs = EnumNSceneFunctionalities.None;
+		if (mOnTouchCollider_Pressed != null) mSceneFuncs |= EnumNSceneFunctionalities.OnTouchCollider_Pressed;
+		if (mOnTouchCollider_Moved != null) mSceneFuncs |= EnumNSceneFunctionalities.OnTouchCollider_Moved;
+		if (mOnTouchCollider_Stationary != null) mSceneFuncs |= EnumNSceneFunctionalities.OnTouchCollider_Stationary;
+		if (mOnTouchCollider_Release != null) mSceneFuncs |= EnumNSceneFunctionalities.OnTouchCollider_Release;
+		if (mOnTouchCollider_Invalid != null) mSceneFuncs |= EnumNSceneFunctionalities.OnTouchCollider_Invalid;
 	}
 
 	/// <summary>

@@ -1,24 +1,15 @@
 namespace Assets.Scripts.com.dravazo.framewok.core.kernel.sceneManager {
 	using System.Collections.Generic;
 	using System;
-	using UI;
-	using com.dravazo.framework.common;
 	
 	using com.game.scenes.data;
 	using com.dravazo.framewok.components.scene;
 	using com.dravazo.framewok.core.events;
 	using com.dravazo.framewok.core.kernel.sceneManager.data;
-	using com.dravazo.framework.core.events;
 	using com.dravazo.framework.core.input.keyboard;
 	using com.dravazo.framework.core.input.touch;
 	using com.dravazo.framework.core.kernel;
-	using com.dravazo.framewok.animations;
-	using com.dravazo.framewok.applicationClasses;
-	using com.dravazo.framewok.core.datastoraging;
 	using com.dravazo.framewok.core.kernel.sceneManager;
-	using com.dravazo.framewok.core.scalation;
-	using com.dravazo.framewok.sossial;
-	using com.dravazo.framewok.sossial.api;
 	using com.dravazo.framewok.utils;
 
 
@@ -347,11 +338,11 @@ namespace Assets.Scripts.com.dravazo.framewok.core.kernel.sceneManager {
 			bool hasParaConstructor, isEmptyParaConstructor;
 			NCommon.HasParameterConstructor(st, out isEmptyParaConstructor, out hasParaConstructor);
 
-			// This tests the main scene's Parameters even when a loader screen is being built, so
-			// a loader receives LoaderParameters only when main parameters were also set.
-			bool hasParameters = !(scene.Parameters == null);
-
 			NDynamicObject p = isLoaderScene ? scene.LoaderParameters : scene.Parameters;
+
+			// Tests the parameters chosen for this screen, so a loader gets its LoaderParameters
+			// whether or not the main scene has any.
+			bool hasParameters = !(p == null);
 
 			// Constructor choice: with no parameterized constructor the default constructor is
 			// used. If a parameterized one exists and the scene has parameters, p is passed.
@@ -485,7 +476,7 @@ namespace Assets.Scripts.com.dravazo.framewok.core.kernel.sceneManager {
 			for(int i = 0; i < this.mSceneBuffer.Count; i++) {
 				dtNScene s = this.mSceneBuffer[i];
 
-				if(s.SceneIndex != NEnumScenes.UDefined) {
+				if(s.SceneIndex != NEnumScenes.None) {
 					// An entry not yet loading is started here; one already loading is updated
 					// each frame until it is marked for removal.
 					if(!s.IsLoadingScene) {

@@ -40,11 +40,11 @@ namespace Assets.Scripts.com.dravazo.framewok.core.system.storage
 
 
         /// <summary>
-        /// Does nothing while mSavingDataAsync is set.
+        /// Does nothing while mSavingDataAsync is set, except for the async save itself.
         /// </summary>
-        internal void SaveFile(string fileName)
+        internal void SaveFile(string fileName, bool fromAsyncSave = false)
         {
-            if(!mSavingDataAsync)
+            if(!mSavingDataAsync || fromAsyncSave)
             {
                 int file_count = mStorageFiles.Count;
                 for(int i = 0; i < file_count; i++)
@@ -58,9 +58,9 @@ namespace Assets.Scripts.com.dravazo.framewok.core.system.storage
             }
         }
 
-        internal void SaveAllFiles()
+        internal void SaveAllFiles(bool fromAsyncSave = false)
         {
-            if(!mSavingDataAsync)
+            if(!mSavingDataAsync || fromAsyncSave)
             {
                 int file_count = mStorageFiles.Count;
                 for(int i = 0; i < file_count; i++)
@@ -86,7 +86,7 @@ namespace Assets.Scripts.com.dravazo.framewok.core.system.storage
                 mOnFinishSavingDataCallback = onFinishSavingDataCallback;
                 NAsyncTask<NStorageController> async = new NAsyncTask<NStorageController>((storageController) =>
                 {
-                    storageController.SaveFile(fileName);
+                    storageController.SaveFile(fileName, true);
                 },
                 true,
                 this,
@@ -111,7 +111,7 @@ namespace Assets.Scripts.com.dravazo.framewok.core.system.storage
                 mOnFinishSavingDataCallback = onFinishSavingDataCallback;
                 NAsyncTask<NStorageController> async = new NAsyncTask<NStorageController>((storageController) =>
                 {
-                    storageController.SaveAllFiles();
+                    storageController.SaveAllFiles(true);
                 },
                 true,
                 this,

@@ -90,7 +90,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils.www.requests
                 {
                     switch (mContentType)
                     {
-                        case EnumNWWWContentType.Json:
+                        case EnumNWWWContentType.Application_Json:
                             System.IO.StringReader sr = new System.IO.StringReader(mWWW.text);
                             // The reply's top level must be a JSON object, since it is cast to a
                             // dictionary.
@@ -130,7 +130,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils.www.requests
                 {
                     if (mRequestAfterTries_Enabled)
                     {
-                        mRequestAfterTries_Enabled = true;
+                        mRequestAfterTries_Enabled = false;
                         mRequestRetryCount = mRequestAfterTries_NewTryCount;
 
                         if (mWWW != null)

@@ -28,7 +28,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils.www.requests
         {
             switch(mContentType)
             {
-                case EnumNWWWContentType.Json:
+                case EnumNWWWContentType.Application_Json:
                     String bodyJsonString = MiniJSON.Json.Serialize(mParameters);
 
                     var formData = new Dictionary<string, string>();

@@ -33,6 +33,7 @@ namespace Assets.Scripts.com.dravazo.framework.core.input.joystick
 
         // AXIS.
         List<string> mAxis_ToListen;
+        Dictionary<string, float> mAxis_Values;
 
         // KEYS
         Dictionary<EnumNKeyCode, NTouchEvent> mKC_Events;
@@ -53,6 +54,7 @@ namespace Assets.Scripts.com.dravazo.framework.core.input.joystick
 
             // AXIS.
             mAxis_ToListen = new List<string>();
+            mAxis_Values = new Dictionary<string, float>();
 
             // KEYS
             mKC_ToListen = new List<EnumNKeyCode>();
@@ -169,6 +171,7 @@ namespace Assets.Scripts.com.dravazo.framework.core.input.joystick
         public void AddAxis(string axisName)
         {
             mAxis_ToListen.Add(axisName);
+            mAxis_Values[axisName] = DefaultAxisValue;
         }
 
 
@@ -230,7 +233,8 @@ namespace Assets.Scripts.com.dravazo.framework.core.input.joystick
 
 
         /// <summary>
-        /// Every listened axis is reported each frame, including 0, with no check for a change.
+        /// Realtime reports every listened axis each frame, including 0; Changed only when the
+        /// value differs from the last one seen (DefaultAxisValue at first).
         /// </summary>
         void UpdateAxis (float dt)
         {
@@ -241,6 +245,13 @@ namespace Assets.Scripts.com.dravazo.framework.core.input.joystick
 
                 if (mOnAxisRealtime != null)
                     mOnAxisRealtime(NEnumAxisEvent.Realtime, axisName, newAxisValue);
+
+                if (mAxis_Values[axisName] != newAxisValue)
+                {
+                    mAxis_Values[axisName] = newAxisValue;
+                    if (mOnAxisChanged != null)
+                        mOnAxisChanged(NEnumAxisEvent.Changed, axisName, newAxisValue);
+                }
             }
         }
 
@@ -289,6 +300,12 @@ namespace Assets.Scripts.com.dravazo.framework.core.input.joystick
         #region Free
         public void Free ()
         {
+            mOnKeyPressed = mOnKeyPressing = mOnKeyRelease = null;
+            mOnAxisChanged = mOnAxisRealtime = null;
+            mKC_ToListen.Clear();
+            mKC_Events.Clear();
+            mAxis_ToListen.Clear();
+            mAxis_Values.Clear();
         }
         #endregion // Free
     }

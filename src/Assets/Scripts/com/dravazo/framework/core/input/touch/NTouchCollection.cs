@@ -218,6 +218,7 @@ namespace Assets.Scripts.com.dravazo.framework.core.input.touch
 
                     case NTouchLocationState.Moved:
                         touchLocation.PrevState = NTouchLocationState.Moved;
+                        touchLocation.PrevPosition = touchLocation.Position;
                         this[i] = touchLocation;
                         break;
 

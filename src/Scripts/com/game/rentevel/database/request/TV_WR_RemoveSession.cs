@@ -1,0 +1,36 @@
+using Assets.Scripts.com.dravazo.framework.modules;
+using Assets.Scripts.com.dravazo.framewok.core;
+using Assets.Scripts.com.dravazo.framewok.modules.google_api;
+using System;
+
+namespace Scripts.com.game.rentevel.database.request
+{
+    /// <summary>
+    /// Deletes the doctor's session rows from the "sesiones" sheet.
+    /// </summary>
+    public class TV_WR_RemoveSession : NGoogle_WR_SendGenericRequest
+    {
+        private System.Action<bool> mResponse;
+
+        public TV_WR_RemoveSession(NGoogle_Spreadsheet spreadsheet, int id_doctor, System.Action<bool> response) : base(spreadsheet)
+        {
+            mResponse = response;
+
+            string url = mSpreadsheet.CreateCredentialUrl("sesiones");
+            string fullUrl = url + "&id_doctor=" + id_doctor + "&action=TV_RemoveSession";
+            PreInitialize(fullUrl, OnResponseCallback);
+        }
+
+        private void OnResponseCallback(bool isSuccessful, string wwwResponseText)
+        {
+            bool value;
+            bool woking = bool.TryParse(wwwResponseText, out value);
+            if (!woking)
+                WrapperReference.LogError(this.ToString() + "::OnResponseCallback> " + wwwResponseText);
+
+            if (mResponse != null)
+                mResponse(isSuccessful && woking && value);
+        }
+
+    }
+}
