@@ -83,7 +83,7 @@ namespace Scripts.com.game.rentevel.database.request
         /// Turns one hex cell into a spectrum struct. An empty cell gives the empty spectrum
         /// instead of an unmarshal attempt.
         /// </summary>
-        private dtTV_DBSpectrum ConvertRawGameDataToSpectrumData(string game_data_hex)
+        internal static dtTV_DBSpectrum ConvertRawGameDataToSpectrumData(string game_data_hex)
         {
             dtTV_DBSpectrum spectrum = dtTV_DBSpectrum.Empty;
             if (game_data_hex.Length > 0)
