@@ -18,8 +18,7 @@ namespace WebServiceStandIn
             {
                 var stop = new ManualResetEventSlim();
                 Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
-                new Thread(() => { while (Console.ReadLine() != null) { } stop.Set(); }) { IsBackground = true }.Start();
-                Console.WriteLine("Web service stand-in on " + server.Url + " (sheets: " + Path.GetFullPath(data) + "). Ctrl+C or end of input stops it.");
+                Console.WriteLine("Web service stand-in on " + server.Url + " (sheets: " + Path.GetFullPath(data) + "). Ctrl+C stops it.");
                 stop.Wait();
             }
         }

@@ -4,7 +4,9 @@ using System.Reflection;
 using Assets.Scripts.com.dravazo.framework.core.kernel;
 using Assets.Scripts.com.dravazo.framewok.components.scene;
 using Assets.Scripts.com.dravazo.framewok.core;
+using Scripts.com.game.rentevel.data;
 using Scripts.com.game.rentevel.database;
+using Scripts.com.game.trivia_engine.configuration;
 using Scripts.com.game.rentevel.persistence;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -19,7 +21,8 @@ namespace Game.Tests
     {
         public static readonly string[] Levels = { "TV_Loader", "TV_Login", "TV_Metamap", "TV_LevelSelect", "TV_TriviaGame", "TV_Profile_Phase3", "PW_Transition", "TV_Test" };
 
-        public static string Boot(string level, Action<string> beforeScene = null)
+        /// <summary>Boots a level on a fresh save folder, or on the given one; returns the folder.</summary>
+        public static string Boot(string level, Action<string> beforeScene = null, string folder = null)
         {
             Player.Reset();
             Player.EchoLog = false;
@@ -28,8 +31,11 @@ namespace Game.Tests
             typeof(WrapperReference).GetField("M_AppRT", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(TV_Database).GetField("M_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(NPersistence_Manager).GetField("M_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+            TV_StaticSettings.ConnectionStatus = EnumTV_ConnectionStatus.Online;
+            folder ??= Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Player.PersistentDataPath = folder;
+            // The storage controller keeps persistentDataPath from its first use; give it this test's folder.
+            typeof(Assets.Scripts.com.dravazo.framewok.core.system.storage.NStorageController).GetField("PersistancePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, folder);
             Player.BuildList = Levels;
             Player.LevelHook = name =>
             {
