@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Assets.Scripts.com.dravazo.framewok.core;
+using Assets.Scripts.com.dravazo.framewok.core.system.storage;
 using Scripts.com.game.rentevel.data;
 using Scripts.com.game.rentevel.database;
 using Scripts.com.game.rentevel.persistence;

@@ -359,8 +359,8 @@ namespace Assets.Scripts.com.game.scenes
 				return;
 			}
 
-			// A user who never played has no data.
-			if(data != null)
+			// A user who never played has no data, or a reply with success false.
+			if(data != null && !(data.HasProperty("success") && !data.Read<bool>("success")))
 			{
 				TV_Database.Instance.GameData.ParseGameDataFromDatabase(data);
 			}

@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Assets.Scripts.com.dravazo.framewok.core.math;
+using Assets.Scripts.com.dravazo.framewok.utils;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class Fw2DataHelperTests
+    {
+        [Fact]
+        public void GetParameters_ReadsTypedValuesIntoDynamicObject()
+        {
+            NDynamicObject p = NCommon.GetParameters("level:3;name:ana;ok:true;");
+            Assert.Equal(3, p.PropertyCount);
+            Assert.Equal(3f, p.Read<float>("level"));
+            Assert.Equal(3, p.ReadAndForceCast<int>("level"));
+            Assert.Equal("ana", p.Read<string>("name"));
+            Assert.True(p.Read<bool>("ok"));
+            Assert.Equal("3", NCommon.GetParameters(true, "level:3").Read<string>("level"));
+
+            p.WriteStruct("pos", new Vector2(1, 2));
+            Assert.Equal(2f, p.ReadStruct<Vector2>("pos").y);
+            Assert.Equal(0, p.ReadStruct<int>("missing"));
+        }
+
+        [Fact]
+        public void CommonHelpers_HexWebTextShuffleAndProbabilityCharts()
+        {
+            byte[] data = { 0x0a, 0xff };
+            Assert.Equal("0aff", data.DataToFormatString(NCommon.STRINGFORMAT_HEXADECIMAL));
+            Assert.Equal(data, "0aff".HexaStringToByteArray());
+            Assert.Equal("a%20b%20c", NCommon.FormatTextForWeb("a b c"));
+
+            List<int> list = Enumerable.Range(0, 20).ToList();
+            NCommon.Shuffle(list);
+            Assert.Equal(Enumerable.Range(0, 20), list.OrderBy(x => x));
+
+            NCommon.GetValueFromProbabilityChart(3, 10, out int option);
+            Assert.InRange(option, 0, 2);
+            Assert.Equal("b", NCommon.getValueFromComplexProbabilityChart(new[] { "a", "b" }, new[] { 0, 5 }));
+        }
+
+        [Fact]
+        public void UnityUtils_FindsChildrenAndWrapsText()
+        {
+            Harness.Boot("TV_Profile_Phase3");
+            GameObject root = new GameObject("root"), a = Child(root, "a"), b = Child(a, "b"), c = Child(root, "c");
+            b.AddComponent<SpriteRenderer>();
+            Assert.Same(a, NUnityUtils.GetChildFromParent(root, "a"));
+            Assert.Null(NUnityUtils.GetChildFromParent(root, "b"));
+            Assert.Same(b, NUnityUtils.GetChildFromNestedParents(root, "b"));
+            Assert.Equal(new[] { b }, NUnityUtils.GetChildsFromNestedParentWithComponents(root, typeof(SpriteRenderer)));
+            Assert.Equal(new[] { a, c, b }, NUnityUtils.GetGameObjectsAndChildsFromParent(root));
+            Assert.Same(root, NUnityUtils.SearchParentFromGameObject(b, 5));
+
+            // The placeholder font gives each glyph of size 20 an advance of 10, one world unit.
+            NUnityUtils.CreateTextMesh("text", "", "fonts/main", 20, 1f, out TextMesh tm);
+            Assert.Equal("aa" + Environment.NewLine + "bb cc", NUnityUtils.WrapTextfield(tm, "aa bb cc", 5.5f));
+        }
+
+        static GameObject Child(GameObject parent, string name)
+        {
+            var go = new GameObject(name);
+            NUnityUtils.SetGameobjectParent(parent, go);
+            return go;
+        }
+
+        [Fact]
+        public void ColorQueueAndCollisionHelpers()
+        {
+            Color avg = NColorUtil.ColorAverage(new Color(1, 0, 0.5f, 1), new Color(0, 1, 0.5f, 0));
+            Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 0.5f), avg);
+            Assert.Equal(255, NColorUtil.IntToHexadecimal(NColorUtil.IntToHexadecimal(255)));
+
+            var queue = new NQueueBuffer<int>();
+            var drained = new List<int>();
+            queue.AddEventListener(NEnumQueue.NextQueue, (e, item) => drained.Add(item));
+            foreach (int i in new[] { 1, 2, 3, 4 }) queue.Push(i);
+            queue.Update(0);
+            Assert.Equal(new[] { 1, 2, 3, 4 }, drained);
+
+            Assert.Equal(new Vector2(-1, -3), new Rect(0, 0, 4, 4).GetRectIntersectionDepth(new Rect(3, 1, 4, 4)));
+            Assert.Equal(Vector2.zero, new Rect(0, 0, 4, 4).GetRectIntersectionDepth(new Rect(4, 0, 4, 4)));
+        }
+    }
+}
