@@ -73,6 +73,7 @@ namespace UnityEngine.StandIn
             sLoadedLevel = -1;
             sLoadedLevelName = "";
             sMouseOver = sMousePressed = null;
+            TouchScreenKeyboard.sLast = null;
             EndFrameInput();
         }
 
