@@ -3,20 +3,20 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Assets.Scripts.com.dravazo.framework.modules;
 using Assets.Scripts.com.dravazo.framewok.components.animation;
 using Assets.Scripts.com.dravazo.framewok.components.scene;
 using Assets.Scripts.com.dravazo.framewok.core;
 using Assets.Scripts.com.dravazo.framewok.core.kernel.sceneManager;
+using Assets.Scripts.com.dravazo.framewok.modules.google_api;
 using Assets.Scripts.com.dravazo.framewok.utils;
 using Assets.Scripts.com.game.scenes.data;
 using Scripts.com.game.rentevel.data;
 using Scripts.com.game.rentevel.database;
 using Scripts.com.game.rentevel.database.game_data;
-using Scripts.com.game.rentevel.persistence;
 using Scripts.com.game.trivia_engine.configuration;
 using UnityEngine;
 using UnityEngine.StandIn;
-using WebServiceStandIn;
 using Xunit;
 
 namespace Game.Tests
@@ -39,17 +39,26 @@ namespace Game.Tests
             TV_StaticSettings.UserData = new dtTV_UserData { IdDoctor = 2, Name = "Luis", LastName = "Perez", UserName = "drperez", UserCategory = "gold", Sex = EnumTV_UserSex.Male };
         }
 
-        /// <summary>Starts at the loader (which makes the database), then changes to the scene.</summary>
-        public static NBaseScene Start(NEnumScenes scene, NDynamicObject parameters, Action<TV_DatabaseGameData> gameData = null)
+        /// <summary>Starts at the loader (which makes the database; its connection result is dropped), then changes to the scene.</summary>
+        public static void Start(NEnumScenes scene, NDynamicObject parameters, Action<TV_DatabaseGameData> gameData = null)
         {
-            typeof(TV_Database).GetField("M_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            typeof(NPersistence_Manager).GetField("M_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Harness.Boot("TV_Loader", Build);
+            TV_Database.Instance.OverrideConnectionDelegate(connected => { });
             gameData?.Invoke(TV_Database.Instance.GameData);
             WrapperReference.ChangeScene(scene, parameters);
             Assert.True(Harness.Until(() => Scene?.SceneType == scene));
-            return Scene;
+            Idle();
         }
+
+        /// <summary>Steps until every request sent to the service has been answered (a scene's late replies would land in the next one).</summary>
+        public static void Idle()
+        {
+            var requests = Field<List<NGoogle_WR_SendGenericRequest>>(Field<NGoogleApiPackage>(TV_Database.Instance, "mGoogleApi").WebRequestSystem, "mRequests");
+            Assert.True(Harness.Until(() => requests.Count == 0));
+        }
+
+        /// <summary>The sheet's rows (header left out) as CSV lines.</summary>
+        public static string[] Rows(string sheets, string sheet) => File.ReadAllLines(Path.Combine(sheets, sheet + ".csv")).Skip(1).ToArray();
 
         public static NBaseScene Scene => UnityEngine.Object.FindObjectsOfType<NUnityScene>().Select(s => s.SceneInstance).LastOrDefault(s => s != null);
 
@@ -145,35 +154,6 @@ namespace Game.Tests
                 go.AddComponent<NAnimationController>();
             }
             return sNodes[key] = go;
-        }
-
-        /// <summary>The web service stand-in on a free port over a copy of its sheets; the game's settings point at it.</summary>
-        public sealed class Service : IDisposable
-        {
-            readonly Server mServer;
-            readonly string mResourcesRoot = Player.ResourcesRoot;
-            readonly string mFolder = Path.Combine(Path.GetTempPath(), "game1-" + Guid.NewGuid().ToString("N"));
-
-            public Service()
-            {
-                Directory.CreateDirectory(Path.Combine(mFolder, "data"));
-                Directory.CreateDirectory(Path.Combine(mFolder, "res", "settings"));
-                foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "data"), "*.csv"))
-                    File.Copy(file, Path.Combine(mFolder, "data", Path.GetFileName(file)));
-                mServer = Server.Start(0, Path.Combine(mFolder, "data"), "tv-sheet", "tv-pass");
-                string settings = File.ReadAllText(Path.Combine(mResourcesRoot, "settings", "tv_database.xml"));
-                File.WriteAllText(Path.Combine(mFolder, "res", "settings", "tv_database.xml"), settings.Replace("http://127.0.0.1:8787/", mServer.Url));
-                Player.ResourcesRoot = Path.Combine(mFolder, "res");
-            }
-
-            /// <summary>The sheet's rows (header left out) as CSV lines.</summary>
-            public string[] Rows(string sheet) => File.ReadAllLines(Path.Combine(mFolder, "data", sheet + ".csv")).Skip(1).ToArray();
-
-            public void Dispose()
-            {
-                Player.ResourcesRoot = mResourcesRoot;
-                mServer.Dispose();
-            }
         }
     }
 }

@@ -23,7 +23,6 @@ namespace UnityEngine
             copy.mGameObject = owner;
             copy.mAwoken = false;
             copy.mStarted = false;
-            copy.name = owner.name;
             return copy;
         }
     }

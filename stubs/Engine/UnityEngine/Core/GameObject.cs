@@ -22,7 +22,7 @@ namespace UnityEngine
         GameObject(string name, bool register)
         {
             this.name = name;
-            mTransform = new Transform { mGameObject = this, name = name };
+            mTransform = new Transform { mGameObject = this };
             mComponents.Add(mTransform);
             if (register) Player.Register(this); else mIsAsset = true;
         }
@@ -52,7 +52,6 @@ namespace UnityEngine
         {
             var c = (Component)Activator.CreateInstance(type, true);
             c.mGameObject = this;
-            c.name = name;
             mComponents.Add(c);
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);

@@ -12,7 +12,14 @@ namespace UnityEngine
         readonly int mInstanceId = ++sNextId;
         internal bool mDestroyed;
 
-        public string name { get; set; } = "";
+        string mName = "";
+
+        /// <summary>A component's name is its game object's, as in the engine.</summary>
+        public string name
+        {
+            get => this is Component c && !ReferenceEquals(c.mGameObject, null) ? c.mGameObject.name : mName;
+            set { if (this is Component c && !ReferenceEquals(c.mGameObject, null)) c.mGameObject.name = value; else mName = value; }
+        }
 
         public int GetInstanceID() => mInstanceId;
 
