@@ -25,7 +25,7 @@ static class Program
         Player.LevelHook = level =>
         {
             Console.WriteLine("[player] level loaded: " + level);
-            new GameObject(level).AddComponent<NUnityScene>();
+            new GameObject("NUnityScene").AddComponent<NUnityScene>();
         };
         Console.CancelKeyPress += (s, e) => { e.Cancel = true; steps = 0; };
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -14,6 +15,7 @@ using Scripts.com.game.rentevel.persistence;
 using Scripts.com.game.trivia_engine;
 using Scripts.com.game.trivia_engine.components;
 using Scripts.com.game.trivia_engine.configuration;
+using Scripts.com.game.trivia_engine.minigames;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -22,52 +24,75 @@ namespace Game.Tests
     /// <summary>
     /// Test data for the trivia scene: the objects its code looks up (the Unity scene and prefabs are
     /// not in the repository), a doctor signed in, and the web-service stand-in on a copy of its sheets.
-    /// Animations that play once are ended a frame after they start, as their controllers would.
+    /// Animations that play once end a frame after they start: their clip moves on, as the controller assets make it.
     /// </summary>
     sealed class Game2Scene : IDisposable
     {
         public readonly string Data;
-        readonly WebServiceStandIn.Server mServer;
+        readonly IDisposable mService;
         readonly string mOldResources = Player.ResourcesRoot;
+        TV_BaseTriviaMinigame mAnswered;
 
         public Game2Scene(bool online = true)
         {
-            ResetStatics();
-            Data = Path.Combine(Path.GetTempPath(), "g2-data-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(Data, "settings"));
-            foreach (string file in Directory.GetFiles(Path.Combine(Root(), "stubs", "WebService", "data")))
-                File.Copy(file, Path.Combine(Data, Path.GetFileName(file)));
-            string url = "http://127.0.0.1:1/";
-            if (online)
-            {
-                mServer = WebServiceStandIn.Server.Start(0, Data, "tv-sheet", "tv-pass");
-                url = mServer.Url;
-            }
-            File.WriteAllText(Path.Combine(Data, "settings", "tv_database.xml"),
-                "<tv_database><url>" + url + "</url><ssid>tv-sheet</ssid><pass>tv-pass</pass></tv_database>");
-            Player.ResourcesRoot = Data;
-            Harness.Boot("PW_Transition", level =>
-            {
-                if (level == "PW_Transition") Child(new GameObject("GOP_Parent_Loader"), "spBlackMask_Loader").AddComponent<SpriteRenderer>();
-                if (level == "TV_TriviaGame") BuildTrivia();
-            });
+            if (online) mService = Harness.StartService(out Data);
+            // Any first level: the game scene needs parameters, so Play opens it from there.
+            Harness.Boot("PW_Transition", level => { if (level == "TV_TriviaGame") { Player.Log.Clear(); BuildTrivia(); } });
+            SignIn();
             NPersistence_Manager.CTor();
             bool connected = false;
             TV_Database.Initialize(c => connected = c);
             TV_StaticSettings.ConnectionStatus = online ? EnumTV_ConnectionStatus.Online : EnumTV_ConnectionStatus.Persistence;
-            if (online) { TV_Database.Instance.Connect(); Until(() => connected); }
+            if (online) { TV_Database.Instance.Connect(); Must(() => connected, "connection", true); }
         }
 
         public void Dispose()
         {
-            mServer?.Dispose();
+            StopService();
             Player.ResourcesRoot = mOldResources;
         }
 
-        public static void ResetStatics()
+        public void StopService() { mService?.Dispose(); }
+
+        /// <summary>The rows of one of the service's sheets, header first.</summary>
+        public string[][] Sheet(string name)
         {
-            typeof(TV_Database).GetField("M_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            return File.ReadAllLines(Path.Combine(Data, name + ".csv")).Select(l => l.Split(',')).ToArray();
+        }
+
+        public static bool Logged(string text) { return Player.Log.Any(l => l.Contains(text)); }
+
+        /// <summary>The save file as the loader leaves it: this doctor with no progress yet.</summary>
+        public static void Persist()
+        {
+            NPersistence_General general = NPersistence_Manager.Instance.General;
+            general.Doctors = new[] { TV_StaticSettings.UserData };
+            general.UserGameData = new[] { new dtTV_UserGameData { UserName = "drperez" } };
+            NPersistence_Manager.Instance.General = general;
+        }
+
+        /// <summary>Saved questions of Sensibio at a level, one per sub-group given; the first answer is the correct one.</summary>
+        public static void SaveQuestions(int level, params int[] subGroups)
+        {
+            dtTV_SpectrumQuestions spectrum = dtTV_SpectrumQuestions.Empty;
+            spectrum.Spectrum = EnumTV_Spectrum.Sensibio;
+            spectrum.QuestionGroups = new List<dtTV_QuestionGroup>();
+            for (int i = 0; i < subGroups.Length; i++)
+                spectrum.AddQuestion(level, "Guardada " + i, "Correcta", "Incorrecta 1", "Incorrecta 2", "", 0, 10f, subGroups[i]);
+            NPersistence_General general = NPersistence_Manager.Instance.General;
+            general.SpectrumQuestions = new List<dtTV_SpectrumQuestions> { spectrum };
+            NPersistence_Manager.Instance.General = general;
+        }
+
+        /// <summary>Opens the save file again, as the next start of the game does.</summary>
+        public static NPersistence_Manager ReloadSave()
+        {
             typeof(NPersistence_Manager).GetField("M_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            return NPersistence_Manager.CTor();
+        }
+
+        static void SignIn()
+        {
             NPersistence_General.Instance = new NPersistence_General();
             TV_StaticSettings.IsPlayingOffline = false;
             TV_StaticSettings.CampaignIsActive = false;
@@ -83,14 +108,14 @@ namespace Game.Tests
         }
 
         /// <summary>Opens the game scene from a level select, as NScene_LevelSelect does, and waits for its question group.</summary>
-        public void Play(int level = 1, EnumTV_Spectrum spectrum = EnumTV_Spectrum.Sensibio)
+        public void Play()
         {
             NDynamicObject parameters = new NDynamicObject();
-            parameters.Write("spectrum", spectrum);
-            parameters.Write("level", level);
+            parameters.Write("spectrum", EnumTV_Spectrum.Sensibio);
+            parameters.Write("level", 1);
             parameters.Write("cameFrom_levelSelect", true);
             WrapperReference.ChangeScene(NEnumScenes.TV_TriviaGame, parameters);
-            Until(() => Application.loadedLevelName == "TV_TriviaGame" && Trivia.Engine != null && Trivia.Engine.GameStarted);
+            Must(() => Application.loadedLevelName == "TV_TriviaGame" && Trivia.Engine != null && Trivia.Engine.GameStarted, "the game to start", true);
         }
 
         public TV_TriviaComponent Trivia { get { return GameObject.Find("GO_TriviaEngine").GetComponent<TV_TriviaComponent>(); } }
@@ -100,7 +125,7 @@ namespace Game.Tests
         public static string Text(string name) { return GameObject.Find(name).GetComponent<TextMesh>().text; }
         public static string State(GameObject go) { return go.GetComponent<NAnimationController>().CurrentState; }
 
-        public void Step(int frames = 1)
+        public void Step(int frames = 1, float dt = 1f / 30f)
         {
             for (int i = 0; i < frames; i++)
             {
@@ -108,17 +133,23 @@ namespace Game.Tests
                 {
                     string s = ac.CurrentState ?? "";
                     Animator animator = ac.GetComponent<Animator>();
-                    if ((s.Contains("ppear") || s.Contains("show")) && animator != null) animator.Play(s + "_end");
+                    if ((s.Contains("ppear") || s.Contains("show")) && animator != null) animator.Play("");
                 }
-                Harness.Frames(1);
-                if (mServer != null) Thread.Sleep(2);
+                Harness.Frames(1, dt);
+                if (mService != null) Thread.Sleep(dt < 0.01f ? 5 : 1);
             }
         }
 
-        public bool Until(Func<bool> condition, int maxFrames = 1500)
+        /// <summary>Steps until the condition holds; a wait for the service's reply runs the game at real time, as request timeouts count game time.</summary>
+        public bool Until(Func<bool> condition, bool reply = false)
         {
-            for (int i = 0; i < maxFrames && !condition(); i++) Step();
+            for (int i = 0; i < (reply ? 3000 : 1500) && !condition(); i++) Step(1, reply ? 0.005f : 1f / 30f);
             return condition();
+        }
+
+        void Must(Func<bool> condition, string what, bool reply = false)
+        {
+            if (!Until(condition, reply)) throw new TimeoutException("No " + what + ":\n" + string.Join("\n", Player.Log));
         }
 
         /// <summary>Presses and releases the mouse over the object's collider.</summary>
@@ -132,10 +163,16 @@ namespace Game.Tests
             Step();
         }
 
-        /// <summary>Waits until the current question's answers take touches, then clicks answer i.</summary>
-        public void Answer(int i)
+        /// <summary>Waits for the next question's answers to take touches (its timer runs), then clicks answer i (the right one by default).</summary>
+        public void Answer(int i = -1)
         {
-            Until(() => Minigame.CurrentGame != null && Minigame.TimeSpentPlayingIndividualGame > 0f);
+            Must(() => Minigame.CurrentGame != null && Minigame.CurrentGame != mAnswered && Minigame.TimeSpentPlayingIndividualGame > 0f, "a question");
+            mAnswered = Minigame.CurrentGame;
+            ClickAnswer(i < 0 ? CorrectIndex : i);
+        }
+
+        public void ClickAnswer(int i)
+        {
             Click(Minigame.CurrentGame.GameObject.transform.GetChild(1 + i).GetChild(0).gameObject);
         }
 
@@ -143,12 +180,13 @@ namespace Game.Tests
 
         public void WaitForEnd()
         {
-            Until(() => State(GameObject.Find("PFab_ScorecardPopup")) == "anim_scorecard_stand" || State(GameObject.Find("PFab_ConfirmationPopup")) == "anim_confirmation_stand");
+            Must(() => State(GameObject.Find("PFab_ScorecardPopup")) == "anim_scorecard_stand" || State(GameObject.Find("PFab_ConfirmationPopup")) == "anim_confirmation_stand", "the end");
         }
 
         public static string Exceptions()
         {
-            return string.Join("\n", Player.Log.Where(l => l.Contains("Exception")));
+            // The level report's mail has no server here; its logged failure is expected.
+            return string.Join("\n", Player.Log.Where(l => l.Contains("Exception") && !l.Contains("SendEmailToGmail")));
         }
 
         static void BuildTrivia()
@@ -210,7 +248,7 @@ namespace Game.Tests
         {
             GameObject go = Child(parent, name);
             go.AddComponent<MeshRenderer>();
-            go.AddComponent<TextMesh>();
+            go.AddComponent<TextMesh>().font = Resources.Load<Font>("fonts/scene_font");
             return go;
         }
 
@@ -226,13 +264,6 @@ namespace Game.Tests
             GameObject go = Child(parent, name);
             go.transform.localPosition = new Vector3(x, y, 0f);
             go.AddComponent<BoxCollider>();
-        }
-
-        static string Root()
-        {
-            string dir = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "Game.sln"))) dir = Path.GetDirectoryName(dir);
-            return dir;
         }
     }
 }

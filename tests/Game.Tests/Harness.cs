@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Boots a level the way the host does, with a fresh runtime and save folder per test.</summary>
+    /// <summary>Boots a level the way the host does (each level's root object "NUnityScene" carries NUnityScene), with a fresh runtime and save folder per test.</summary>
     public static class Harness
     {
         public static readonly string[] Levels = { "TV_Loader", "TV_Login", "TV_Metamap", "TV_LevelSelect", "TV_TriviaGame", "TV_Profile_Phase3", "PW_Transition", "TV_Test" };
@@ -40,7 +40,7 @@ namespace Game.Tests
             Player.LevelHook = name =>
             {
                 beforeScene?.Invoke(name);
-                new GameObject(name).AddComponent<NUnityScene>();
+                new GameObject("NUnityScene").AddComponent<NUnityScene>();
             };
             Player.Start(level);
             return folder;

@@ -66,13 +66,13 @@ namespace Scripts.com.game.rentevel
             switch (animation)
             {
                 // Touch on the popup is enabled only once it has fully appeared. The listener goes
-                // on the game's scene (mBaseScene); the host does not name its root "NUnityScene".
+                // on the scene found by name, not on mBaseScene.
                 case "anim_confirmation_appear":
                     {
                         this.mAC_Confirmation.GotoState("anim_confirmation_stand");
 
 
-                        this.mBaseScene.AddEventListener(EnumNSceneFunctionalities.OnTouchCollider_Pressed, this.OnTouchObject_Confirmation);
+                        GameObject.Find("NUnityScene").GetComponent<NUnityScene>().SceneInstance.AddEventListener(EnumNSceneFunctionalities.OnTouchCollider_Pressed, this.OnTouchObject_Confirmation);
 
                         break;
                     }

@@ -46,6 +46,7 @@ namespace Scripts.com.game.rentevel.database
             mWebServiceUrl  = settings.SelectSingleNode("tv_database/url").InnerText;
             mSpreadsheetId  = settings.SelectSingleNode("tv_database/ssid").InnerText;
             mPassword       = settings.SelectSingleNode("tv_database/pass").InnerText;
+            NCommon.SMTP_HOST = settings.SelectSingleNode("tv_database/smtp").InnerText;
 
             mGameData = new TV_DatabaseGameData(this);
             mGoogleApi = WrapperReference.ModuleManager.InitializeModule<NGoogleApiPackage>(EnumNModuleType.GoogleApi, mWebServiceUrl);

@@ -22,6 +22,9 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
         /// </summary>
         public static readonly string STRINGFORMAT_HEXADECIMAL = "{0:x2}";
 
+        /// <summary>The mail server SendEmailToGmail uses; the game sets it from its settings file.</summary>
+        public static string SMTP_HOST = "smtp.gmail.com";
+
         public static readonly char[] SPLITTER_MICHI_SIGN = new char[] { '#' };
         public static readonly char[] SPLITTER_DOLAR_SIGN = new char[] { '$' };
         public static readonly char[] SPLITTER_JUMPLINE = new char[] { '\n' };
@@ -971,7 +974,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
             mail.Body = body;
             mail.IsBodyHtml = true;
 
-            SmtpClient smtpClient = new SmtpClient("smtp.gmail.com");
+            SmtpClient smtpClient = new SmtpClient(SMTP_HOST);
             smtpClient.Port = 587;
             smtpClient.Credentials = new System.Net.NetworkCredential(from, password);
             smtpClient.EnableSsl = true;
@@ -979,8 +982,9 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
 
             try
             {
-                // There is no mail service here: the message is only logged and counts as not sent.
-                WrapperReference.Log("NCommon::SendEmailToGmail> No mail service; not sent to " + string.Join(", ", to) + ": " + subject);
+                smtpClient.Send(mail);
+
+                isSend = true;
             }
             catch (Exception e)
             {

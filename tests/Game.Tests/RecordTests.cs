@@ -1,0 +1,84 @@
+using System.Linq;
+using Assets.Scripts.com.dravazo.framewok.utils;
+using Scripts.com.game.rentevel.data;
+using Scripts.com.game.rentevel.database;
+using Scripts.com.game.rentevel.database.game_data;
+using Scripts.com.game.rentevel.persistence;
+using Scripts.com.game.trivia_engine.configuration;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class Game2RecordTests
+    {
+        static dtTV_DBSpectrum FromHex(string hex) { return NMarshalCommon.GetStructFromByteArray<dtTV_DBSpectrum>(NCommon.HexaStringToByteArray(hex)); }
+
+        [Fact]
+        public void Doctor_ResultReachesGameData_ScoreHistory_AndTheService()
+        {
+            using (Game2Scene s = new Game2Scene())
+            {
+                TV_StaticSettings.InitialConfiguration.QuestionsByLevel = 1;
+                s.Play();
+                s.Answer();
+                s.WaitForEnd();
+                Assert.True(s.Until(() => Game2Scene.Logged("DB_SaveGameData was success: True"), true));
+
+                int score = int.Parse(Game2Scene.Text("GO_Text_Score_Value"));
+                Assert.Equal(score, TV_Database.Instance.GameData.GetSpectrumGameData(EnumTV_Spectrum.Sensibio).GetLevelGameData(EnumTV_GameLevel.One).Score);
+                string[] user = s.Sheet("usuario").First(r => r[0] == "drperez");
+                Assert.Equal(score.ToString(), user[1]);
+                Assert.Equal(score, FromHex(user[2]).GetLevelGameData(EnumTV_GameLevel.One).Score);
+                Assert.Equal(new[] { "2", "1", "1", score.ToString(), "3" }, s.Sheet("historial").Last().Take(5));
+            }
+        }
+
+        // The column name gama_1_data reaches TV_RentevelGame.ParseSpectrumSheetNameToEnum.
+        [Fact]
+        public void Persistence_ResultLandsInTheSaveFile()
+        {
+            using (Game2Scene s = new Game2Scene(false))
+            {
+                Game2Scene.Persist();
+                Game2Scene.SaveQuestions(1, 1);
+                TV_StaticSettings.InitialConfiguration.QuestionsByLevel = 1;
+                s.Play();
+                s.Answer();
+                s.WaitForEnd();
+
+                int score = int.Parse(Game2Scene.Text("GO_Text_Score_Value"));
+                dtTV_UserGameData saved = Game2Scene.ReloadSave().General.UserGameData.Single();
+                Assert.Equal(score, saved.TotalScore);
+                Assert.Equal(score, saved.Spectrum_1.GetLevelGameData(EnumTV_GameLevel.One).Score);
+            }
+        }
+
+        // Sync: the service had a newer level one, the device a level two; the merge goes back
+        // through TV_WR_SaveGameData (NPersistence_Manager.AWS_ForceSaveSpectrumToDB).
+        [Fact]
+        public void Sync_SendsTheMergedProgressBackToTheService()
+        {
+            using (Game2Scene s = new Game2Scene())
+            {
+                dtTV_DBSpectrum local = dtTV_DBSpectrum.Create(EnumTV_Spectrum.Sensibio);
+                local.AddOrUpdateLevel(1, 5, 30f, 10, 100, EnumTV_GameLevel.One, EnumTV_LevelStars.None);
+                local.AddOrUpdateLevel(6, 0, 20f, 20, 100, EnumTV_GameLevel.Two, EnumTV_LevelStars.OneStar);
+                dtTV_DBSpectrum service = dtTV_DBSpectrum.Create(EnumTV_Spectrum.Sensibio);
+                service.AddOrUpdateLevel(5, 1, 25f, 50, 200, EnumTV_GameLevel.One, EnumTV_LevelStars.TwoStars);
+                string path = System.IO.Path.Combine(s.Data, "usuario.csv");
+                System.IO.File.WriteAllText(path, System.IO.File.ReadAllText(path).Replace("drperez,1250,", "drperez,50," + TV_DatabaseGameData.GetHexDataFromSpectrumData(service)));
+                NPersistence_General general = NPersistence_Manager.Instance.General;
+                general.Doctors = new[] { TV_StaticSettings.UserData };
+                general.UserGameData = new[] { new dtTV_UserGameData { UserName = "drperez", TotalScore = 30, Spectrum_1 = local } };
+                NPersistence_Manager.Instance.General = general;
+
+                NPersistence_Manager.Instance.UpdateFromDatabaseInChunks(null);
+                Assert.True(s.Until(() => s.Sheet("usuario").First(r => r[0] == "drperez")[1] == "70", true));
+
+                dtTV_DBSpectrum merged = FromHex(s.Sheet("usuario").First(r => r[0] == "drperez")[2]);
+                Assert.Equal(50, merged.GetLevelGameData(EnumTV_GameLevel.One).Score);
+                Assert.Equal(20, merged.GetLevelGameData(EnumTV_GameLevel.Two).Score);
+            }
+        }
+    }
+}
