@@ -62,6 +62,8 @@ namespace Game.Tests
             string users = Path.Combine(sheets, "usuario.csv");
             File.WriteAllText(users, File.ReadAllText(users).Replace("drperez,1250,", "drperez,1250," + TV_DatabaseGameData.GetHexDataFromSpectrumData(sebium)));
             ToLogin();
+            // A previous user's progress, which the sign-in must not carry over.
+            TV_Database.Instance.GameData.AddOrUpdateLevel(EnumTV_Spectrum.Sensibio, 5, 0, 10f, 900, EnumTV_GameLevel.Two, EnumTV_LevelStars.ThreeStars);
             Type("drperez");
             Type("perez123");
             Assert.True(Reached("TV_Metamap"));

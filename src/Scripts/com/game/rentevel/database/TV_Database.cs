@@ -146,8 +146,12 @@ namespace Scripts.com.game.rentevel.database
                 Send(new TV_WR_GetInitConfiguration(mSpreadsheet, userName, userTable, response));
         }
 
+        /// <summary>
+        /// Reads the game data of the user who signs in; the previous user's progress is dropped.
+        /// </summary>
         public void DB_GetGameData(string sheetName, string userName, Action<bool, NDynamicObject> response)
         {
+            mGameData = new TV_DatabaseGameData(this);
             if (IsPersistence)
                 NPersistence_Manager.Instance.General.DB_GetGameData(sheetName, userName, response);
             else
