@@ -56,22 +56,7 @@ namespace Scripts.com.game.rentevel.database.request
                 // the user_game_data form that TV_DatabaseGameData.ParseGameDataFromDatabase reads.
                 if (success && tvParameters.HasProperty("user_doctor"))
                 {
-                    dtTV_UserGameData userGameData = new dtTV_UserGameData();
-                    userGameData.UserName = tvParameters.ReadAndForceCast<string>("user_doctor");
-                    userGameData.TotalScore = tvParameters.ReadAndForceCast<int>("total_score");
-                    userGameData.Spectrum_1 = TV_WR_GetUserData_Offline.ConvertRawGameDataToSpectrumData(tvParameters.ReadAndForceCast<string>("gd_1"));
-                    userGameData.Spectrum_2 = TV_WR_GetUserData_Offline.ConvertRawGameDataToSpectrumData(tvParameters.ReadAndForceCast<string>("gd_2"));
-                    userGameData.Spectrum_3 = TV_WR_GetUserData_Offline.ConvertRawGameDataToSpectrumData(tvParameters.ReadAndForceCast<string>("gd_3"));
-                    userGameData.Spectrum_4 = TV_WR_GetUserData_Offline.ConvertRawGameDataToSpectrumData(tvParameters.ReadAndForceCast<string>("gd_4"));
-                    userGameData.Spectrum_5 = TV_WR_GetUserData_Offline.ConvertRawGameDataToSpectrumData(tvParameters.ReadAndForceCast<string>("gd_5"));
-                    userGameData.Spectrum_6 = TV_WR_GetUserData_Offline.ConvertRawGameDataToSpectrumData(tvParameters.ReadAndForceCast<string>("gd_6"));
-                    userGameData.Spectrum_7 = TV_WR_GetUserData_Offline.ConvertRawGameDataToSpectrumData(tvParameters.ReadAndForceCast<string>("gd_7"));
-                    userGameData.Spectrum_8 = TV_WR_GetUserData_Offline.ConvertRawGameDataToSpectrumData(tvParameters.ReadAndForceCast<string>("gd_8"));
-                    userGameData.Spectrum_9 = TV_WR_GetUserData_Offline.ConvertRawGameDataToSpectrumData(tvParameters.ReadAndForceCast<string>("gd_9"));
-                    userGameData.Spectrum_10 = TV_WR_GetUserData_Offline.ConvertRawGameDataToSpectrumData(tvParameters.ReadAndForceCast<string>("gd_10"));
-                    userGameData.Spectrum_11 = TV_WR_GetUserData_Offline.ConvertRawGameDataToSpectrumData(tvParameters.ReadAndForceCast<string>("gd_11"));
-                    userGameData.Spectrum_12 = TV_WR_GetUserData_Offline.ConvertRawGameDataToSpectrumData(tvParameters.ReadAndForceCast<string>("gd_12"));
-                    tvParameters.Write<dtTV_UserGameData>("user_game_data", userGameData);
+                    tvParameters.Write<dtTV_UserGameData>("user_game_data", TV_WR_GetUserData_Offline.ReadUserGameData(tvParameters));
                 }
 
                 if (mResponse != null)

@@ -45,27 +45,7 @@ namespace Scripts.com.game.rentevel.database.request
                 // has no "user_data" key, so callers must check for that key.
                 if (parameters.HasProperty("user_doctor"))
                 {
-                    dtTV_UserGameData user_gdata;
-                    user_gdata              = new dtTV_UserGameData();
-                    user_gdata.UserName     = parameters.ReadAndForceCast<string>("user_doctor");
-                    user_gdata.TotalScore   = parameters.ReadAndForceCast<int>("total_score");
-                    // Each of the twelve "gd_" columns holds one spectrum's progress as a
-                    // hex-encoded struct. The key numbers map directly onto Spectrum_1 through
-                    // Spectrum_12.
-                    user_gdata.Spectrum_1   = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_1"));
-                    user_gdata.Spectrum_2   = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_2"));
-                    user_gdata.Spectrum_3   = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_3"));
-                    user_gdata.Spectrum_4   = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_4"));
-                    user_gdata.Spectrum_5   = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_5"));
-                    user_gdata.Spectrum_6   = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_6"));
-                    user_gdata.Spectrum_7   = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_7"));
-                    user_gdata.Spectrum_8   = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_8"));
-                    user_gdata.Spectrum_9   = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_9"));
-                    user_gdata.Spectrum_10  = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_10"));
-                    user_gdata.Spectrum_11  = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_11"));
-                    user_gdata.Spectrum_12  = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_12"));
-
-                    collected_data.Write<dtTV_UserGameData>("user_data", user_gdata);
+                    collected_data.Write<dtTV_UserGameData>("user_data", ReadUserGameData(parameters));
                 }
 
                 if (mResponse != null)
@@ -80,10 +60,39 @@ namespace Scripts.com.game.rentevel.database.request
         }
 
         /// <summary>
+        /// Reads a user row's total score and twelve spectrum cells; TV_WR_GetGameData reads the
+        /// same reply columns.
+        /// </summary>
+        internal static dtTV_UserGameData ReadUserGameData(NDynamicObject parameters)
+        {
+            dtTV_UserGameData user_gdata;
+            user_gdata              = new dtTV_UserGameData();
+            user_gdata.UserName     = parameters.ReadAndForceCast<string>("user_doctor");
+            user_gdata.TotalScore   = parameters.ReadAndForceCast<int>("total_score");
+            // Each of the twelve "gd_" columns holds one spectrum's progress as a
+            // hex-encoded struct. The key numbers map directly onto Spectrum_1 through
+            // Spectrum_12.
+            user_gdata.Spectrum_1   = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_1"));
+            user_gdata.Spectrum_2   = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_2"));
+            user_gdata.Spectrum_3   = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_3"));
+            user_gdata.Spectrum_4   = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_4"));
+            user_gdata.Spectrum_5   = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_5"));
+            user_gdata.Spectrum_6   = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_6"));
+            user_gdata.Spectrum_7   = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_7"));
+            user_gdata.Spectrum_8   = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_8"));
+            user_gdata.Spectrum_9   = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_9"));
+            user_gdata.Spectrum_10  = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_10"));
+            user_gdata.Spectrum_11  = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_11"));
+            user_gdata.Spectrum_12  = ConvertRawGameDataToSpectrumData(parameters.ReadAndForceCast<string>("gd_12"));
+
+            return user_gdata;
+        }
+
+        /// <summary>
         /// Turns one hex cell into a spectrum struct. An empty cell gives the empty spectrum
         /// instead of an unmarshal attempt.
         /// </summary>
-        internal static dtTV_DBSpectrum ConvertRawGameDataToSpectrumData(string game_data_hex)
+        private static dtTV_DBSpectrum ConvertRawGameDataToSpectrumData(string game_data_hex)
         {
             dtTV_DBSpectrum spectrum = dtTV_DBSpectrum.Empty;
             if (game_data_hex.Length > 0)
