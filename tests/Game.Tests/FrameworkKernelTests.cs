@@ -50,7 +50,12 @@ namespace Game.Tests
             WrapperReference.CreateCallbackTimer<bool>(100, 3, (e, arg) => events.Add(e + ":" + arg), true);
             bool removedFired = false, clearedFired = false;
             WrapperReference.RemoveCallbackTimer(WrapperReference.CreateCallbackTimer(100, () => removedFired = true).Identifier);
+            bool stringFired = false, intFired = false;
+            WrapperReference.CreateCallbackTimer<string>(100, (e, arg) => stringFired = true, "s");
+            WrapperReference.RemoveCallbackTimer(WrapperReference.CreateCallbackTimer<int>(100, (e, arg) => intFired = true, 1).Identifier);
             Harness.Frames(20);
+            Assert.True(stringFired);
+            Assert.False(intFired);
             Assert.Equal(new[] { "END_LOOP:True", "END_LOOP:True", "END_LOOP:True", "END_INTERVAL:True" }, events);
             WrapperReference.CreateCallbackTimer<bool>(100, (e, arg) => clearedFired = true, true);
             WrapperReference.ClearCallbackTimers();

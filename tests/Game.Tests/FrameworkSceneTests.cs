@@ -129,10 +129,12 @@ namespace Game.Tests
         {
             Fw.BootWithLoader();
             NBaseScene before = Fw.Scenes.CurrentScene;
-            WrapperReference.ChangeSceneAsyncWithLoader(NEnumScenes.Test, NEnumScenes.Transition, null);
+            var loadedIn = new List<NBaseScene>();
+            WrapperReference.ChangeSceneAsyncWithLoader(NEnumScenes.Test, NEnumScenes.Transition, () => loadedIn.Add(Fw.Scenes.CurrentScene));
             Assert.True(Harness.Until(() => Fw.Scenes.CurrentLoaderScene is NScene_Transition));
             Assert.True(Harness.Until(() => Fw.Scenes.CurrentScene != before));
             Assert.IsType<NScene_Test>(Fw.Scenes.CurrentScene);
+            Assert.Same(Fw.Scenes.CurrentScene, Assert.Single(loadedIn));
             Assert.NotNull(Fw.Scenes.CurrentLoaderScene);
             Assert.True(Harness.Until(() => !Fw.Scenes.IsChangingScene));
             Harness.Frames(1);

@@ -534,10 +534,6 @@ namespace Assets.Scripts.com.dravazo.framewok.core.kernel.sceneManager {
 				} else if((mSMCurrentState & EnumNSceneManagerState.OnLevelLoaderLoading) == EnumNSceneManagerState.OnLevelLoaderLoading) {
 					this.CreateScreen(this.mPersistenceSceneData, true);
 
-					if(this.mPersistenceSceneData.OnLoadCallback != null) {
-						this.mPersistenceSceneData.OnLoadCallback();
-					}
-
 					// The loader screen now exists; the scene data is handed back so it can
 					// continue loading the target screen, and the manager drops its own reference.
 					this.mPersistenceSceneData.ReadyToLoadNextScene(mCurrentLoaderScene);

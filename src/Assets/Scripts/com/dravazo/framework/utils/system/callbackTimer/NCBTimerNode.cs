@@ -12,12 +12,6 @@ namespace Assets.Scripts.com.dravazo.framework.utils.system.callbackTimer
     /// </summary>
     public class NCBTimerNode<T>: INCBTimer
     {
-        /// <summary>
-        /// Static per closed generic type, so identifiers are unique only among nodes with the same
-        /// T.
-        /// </summary>
-        private static int M_IdCounter = 0;
-
         private int mIdentifier;
         private bool mWorking;
         private T mParameters;
@@ -32,7 +26,7 @@ namespace Assets.Scripts.com.dravazo.framework.utils.system.callbackTimer
             mWorking = false;
             mInterval = null;
             mParameters = default(T);
-            mIdentifier = M_IdCounter++;
+            mIdentifier = NCallbackTimerManager.M_IdCounter++;
             mOnEventCallback_Parameter = null;
         }
 
@@ -160,6 +154,11 @@ namespace Assets.Scripts.com.dravazo.framework.utils.system.callbackTimer
     /// </summary>
     internal class NCallbackTimerManager
     {
+        /// <summary>
+        /// Shared by nodes of every T, so identifiers are unique across all callback timers.
+        /// </summary>
+        internal static int M_IdCounter = 0;
+
         private System.Collections.Generic.List<INCBTimer> mCallbackTimers;
 
         internal NCallbackTimerManager()
@@ -222,8 +221,7 @@ namespace Assets.Scripts.com.dravazo.framework.utils.system.callbackTimer
         /// </summary>
         internal void RemoveCallbackTimer<T>(NCBTimerNode<T> timer)
         {
-            // Matches by identifier, not reference; identifiers are only unique per T, so a node
-            // of another T may match.
+            // Matches by identifier, not reference; identifiers are unique across all T.
             for (int i = 0; i < mCallbackTimers.Count; i++)
             {
                 var timerGeneric = mCallbackTimers[i];
