@@ -20,6 +20,7 @@ namespace Game.Tests
             Assert.Equal("ana", p.Read<string>("name"));
             Assert.True(p.Read<bool>("ok"));
             Assert.Equal("3", NCommon.GetParameters(true, "level:3").Read<string>("level"));
+            Assert.Equal("Login propia B: ¿intervalo?", NCommon.GetParameters("q:Login propia B: ¿intervalo?").Read<string>("q"));
 
             p.WriteStruct("pos", new Vector2(1, 2));
             Assert.Equal(2f, p.ReadStruct<Vector2>("pos").y);
@@ -32,6 +33,13 @@ namespace Game.Tests
             byte[] data = { 0x0a, 0xff };
             Assert.Equal("0aff", data.DataToFormatString(NCommon.STRINGFORMAT_HEXADECIMAL));
             Assert.Equal(data, "0aff".HexaStringToByteArray());
+            var ms = new System.IO.MemoryStream();
+            ms.Write(new byte[] { 0xca, 0xfe }, 0, 2);
+            Assert.Equal("cafe", NCommon.DataToFormatString(ms, NCommon.STRINGFORMAT_HEXADECIMAL));
+            NCommon.RetrieveFilenameFromPath("sounds/v1.2/beep", out string name);
+            Assert.Equal("beep", name);
+            NCommon.RetrieveFilenameFromPath("theme.flac", out name);
+            Assert.Equal("theme", name);
             Assert.Equal("a%20b%20c", NCommon.FormatTextForWeb("a b c"));
 
             List<int> list = Enumerable.Range(0, 20).ToList();
@@ -59,6 +67,11 @@ namespace Game.Tests
             // The placeholder font gives each glyph of size 20 an advance of 10, one world unit.
             NUnityUtils.CreateTextMesh("text", "", "fonts/main", 20, 1f, out TextMesh tm);
             Assert.Equal("aa" + Environment.NewLine + "bb cc", NUnityUtils.WrapTextfield(tm, "aa bb cc", 5.5f));
+            // No line is empty or wider than 5 units (one unit a glyph) unless it is a single word.
+            string[] lines = NUnityUtils.WrapTextfield(tm, "Bienvenido doctor Pérez al quiz", 5f).Split(Environment.NewLine);
+            Assert.All(lines, l => Assert.True(l.Length > 0 && (l.Length <= 5 || !l.Contains(' ')), l));
+            NUnityUtils.WrapTextfield(tm, "Bienvenido doctor Pérez al quiz", 5f, out float last);
+            Assert.Equal(4f, last);
         }
 
         static GameObject Child(GameObject parent, string name)

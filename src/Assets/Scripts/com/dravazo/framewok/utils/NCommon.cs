@@ -528,7 +528,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
             fileName = filePath;
 
             bool tfIsDirectory = !(filePath.IndexOf('/') == -1);
-            bool hasExtension = !(filePath.IndexOf('.') == -1);
+            bool hasExtension = filePath.LastIndexOf('.') > filePath.LastIndexOf('/');
 
             if (tfIsDirectory)
             {
@@ -538,7 +538,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
 
             if (hasExtension)
             {
-                fileName = fileName.Substring(0, fileName.Length - 4);
+                fileName = fileName.Substring(0, fileName.LastIndexOf('.'));
             }
         }
 
@@ -844,7 +844,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
                 for (int i = 0; i < length; ++i)
                 {
                     parsedPropAndValue = parsedParameters[i].Split(
-                        value_separator);
+                        value_separator, 2);
 
                     if (!allValuesToString)
                     {
@@ -907,7 +907,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
         {
             ms.Position = 0;
 
-            return DataToFormatString(ms.GetBuffer(), format);
+            return DataToFormatString(ms.ToArray(), format);
         }
 
         public static string DataToFormatString(this byte[] data, string format)

@@ -347,10 +347,11 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
                             string part_sentence = message.Substring(last_white_space_pos, part_sentence_count);
                             float width = ((size.x + characterInfo.advance) / TextFactorSize * textMesh.characterSize);
 
-                            if (width > limit_width)
+                            if (width > limit_width && wrapMessage.Length > 0)
                             {
                                 wrapMessage.AppendLine();
-                                size.x = (width - last_witdh) / textMesh.characterSize * TextFactorSize;
+                                width -= last_witdh;
+                                size.x = width / textMesh.characterSize * TextFactorSize;
                                 size.y += baseSize;
                                 adv = false;
 
@@ -379,10 +380,11 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
                                 string part_sentence = message.Substring(last_white_space_pos, part_sentence_count);
                                 float width = ((size.x + characterInfo.advance) / TextFactorSize * textMesh.characterSize);
 
-                                if (width > limit_width)
+                                if (width > limit_width && wrapMessage.Length > 0)
                                 {
                                     wrapMessage.AppendLine();
-                                    size.x = (width - last_witdh) / textMesh.characterSize * TextFactorSize;
+                                    width -= last_witdh;
+                                    size.x = width / textMesh.characterSize * TextFactorSize;
                                     size.y += baseSize;
                                     adv = false;
 
@@ -473,14 +475,15 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
                             // space's advance, and it is compared against limit_width.
                             float width = ((size.x + characterInfo.advance) / TextFactorSize * textMesh.characterSize);
 
-                            if (width > limit_width)
+                            if (width > limit_width && wrapMessage.Length > 0)
                             {
                                 wrapMessage.AppendLine();
                                 // After the break, x restarts at the width the word adds beyond
                                 // the previous boundary, converted back to font units. For
                                 // example, width 7 with last 5 and characterSize 0.5 gives (7 - 5)
                                 // / 0.5 * 10 = 40.
-                                size.x = (width - last_witdh) / textMesh.characterSize * TextFactorSize;
+                                width -= last_witdh;
+                                size.x = width / textMesh.characterSize * TextFactorSize;
                                 size.y += baseSize;
                                 adv = false;
 
@@ -511,10 +514,11 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
                                 string part_sentence = message.Substring(last_white_space_pos, part_sentence_count);
                                 float width = ((size.x + characterInfo.advance) / TextFactorSize * textMesh.characterSize);
 
-                                if (width > limit_width)
+                                if (width > limit_width && wrapMessage.Length > 0)
                                 {
                                     wrapMessage.AppendLine();
-                                    size.x = (width - last_witdh) / textMesh.characterSize * TextFactorSize;
+                                    width -= last_witdh;
+                                    size.x = width / textMesh.characterSize * TextFactorSize;
                                     size.y += baseSize;
                                     adv = false;
 
