@@ -60,6 +60,14 @@ namespace Game.Tests
             Assert.Equal(0.4f, spine.CurrentAnimation.Time, 3);
             spine.SetFrameInAnimation(6);
             Assert.Equal(0.2f, spine.CurrentAnimation.Time, 3);
+            // A seek after the track was cleared applies to the entry set again.
+            spine.GotoAnimation("jump", false);
+            Harness.Frames(12, 0.1f);
+            spine.CurrentFrame = 21;
+            Assert.Equal(0.7f, spine.CurrentAnimation.Time, 3);
+            Harness.Frames(12, 0.1f);
+            spine.SetFrameInAnimation(21);
+            Assert.Equal(0.7f, spine.CurrentAnimation.Time, 3);
 
             spine.IsFlippedX = true;
             spine.ScaleX = 2;
@@ -116,6 +124,14 @@ namespace Game.Tests
             for (int i = 0; i < 10; i++) sim.Update(0.05f);
             Assert.True(finished);
             Assert.Equal(new Vector3(0, 0, -10), camera.transform.localPosition);
+            // With no callback the camera is still restored, once.
+            camera.transform.localPosition = new Vector3(1, 2, -10);
+            var quiet = new NEarthquakeSimulator(camera.GetComponent<NCameraExtension>(), null, 1, 1, 0.2f, 10);
+            for (int i = 0; i < 10; i++) quiet.Update(0.05f);
+            Assert.Equal(new Vector3(1, 2, -10), camera.transform.localPosition);
+            camera.transform.localPosition = Vector3.zero;
+            quiet.Update(0.05f);
+            Assert.Equal(Vector3.zero, camera.transform.localPosition);
         }
 
         [Fact]
@@ -123,15 +139,18 @@ namespace Game.Tests
         {
             Harness.Boot("TV_Profile_Phase3");
             Camera main = Camera.main;
+            main.orthographicSize = 4;
             var go = new GameObject("panel");
-            go.transform.localPosition = new Vector3(1, 0, 0);
+            go.transform.localPosition = new Vector3(1, -1, 0);
             go.transform.localScale = new Vector3(4, 2, 1);
             go.AddComponent<SpriteRenderer>();
             go.AddComponent<NScissorCamera>().GO_MainCamera = main.gameObject;
             Harness.Frames(1);
 
             Camera scissor = Array.Find(Camera.allCameras, c => c.name == "ScissorCamera_panel");
-            Assert.Equal(new Rect(0.45f, 0.4f, 0.3f, 0.2f).ToString(), scissor.rect.ToString());
+            // Size 4 on 1024x768 is a 10.67 x 8 view: the viewport starts where the sprite does, (-1 + 5.33) / 10.67 and (-2 + 4) / 8.
+            Rect r = scissor.rect;
+            Assert.Equal((0.406, 0.25, 0.375, 0.25), (Math.Round(r.x, 3), Math.Round(r.y, 3), Math.Round(r.width, 3), Math.Round(r.height, 3)));
             Assert.Equal(1 << 5, scissor.cullingMask);
             Assert.Equal(0, main.cullingMask & (1 << 5));
             Assert.Equal(5, go.layer);

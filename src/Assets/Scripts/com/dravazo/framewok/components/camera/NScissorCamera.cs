@@ -44,10 +44,10 @@ public class NScissorCamera : MonoBehaviour {
 		// in a view from -5 to 5 gives a width of 0.4.
 		mRect.width 	= fSize.x / (NMath.Abs(mRenderSize.x) + NMath.Abs(mRenderSize.z));
 		mRect.height 	= fSize.y / (NMath.Abs(mRenderSize.y) + NMath.Abs(mRenderSize.w));
-		// Centres the viewport, then shifts it by the local position divided by 10. With a width
-		// of 0.4 and x = 1, that is 0.3 + 0.1 = 0.4.
-		mRect.x 		= (1 - mRect.width) / 2 + (gameObject.transform.localPosition.x / 10);
-		mRect.y 		= (1 - mRect.height) / 2 + (gameObject.transform.localPosition.y / 10);
+		// Centres the viewport, then shifts it by the local position over the same render extent.
+		// With a width of 0.4 in a view from -5 to 5 and x = 1, that is 0.3 + 0.1 = 0.4.
+		mRect.x 		= (1 - mRect.width) / 2 + (gameObject.transform.localPosition.x / (NMath.Abs(mRenderSize.x) + NMath.Abs(mRenderSize.z)));
+		mRect.y 		= (1 - mRect.height) / 2 + (gameObject.transform.localPosition.y / (NMath.Abs(mRenderSize.y) + NMath.Abs(mRenderSize.w)));
 
 		mGO_Camera								= new GameObject();
 		mGO_Camera.name							= DefaultScissorCameraName + gameObject.name;

@@ -22,6 +22,7 @@ namespace Assets.Scripts.com.dravazo.framewok.core.math
 		private float mCameraInitX;
 		private float mCameraInitY;
 		private bool mFinished;
+		private bool mRestored;
 
 		private Action mOnFinishEarthquake;
 		private NCameraExtension mCamera;
@@ -73,10 +74,10 @@ namespace Assets.Scripts.com.dravazo.framewok.core.math
 			}
 			else
 			{
-				// The null check makes the restore and callback run once. With no callback
-				// supplied, the camera is left at its last shaken position.
-				if(mOnFinishEarthquake != null)
+				// The restore and callback run once, whether or not a callback was supplied.
+				if(!mRestored)
 				{
+					mRestored = true;
 					Vector3 l_cameraPosition = mCamera.transform.localPosition;
 					l_cameraPosition.x = mCameraInitX;
 					l_cameraPosition.y = mCameraInitY;

@@ -104,6 +104,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils.spine
                     if (mSkeletonAnimation.state.GetCurrent(0) == null && mCurrentFrame != totalFrames)
                     {
                         mCurrentAnimation = mSkeletonAnimation.state.SetAnimation(0, mCurrentAnimation.Animation, mCurrentAnimation.Loop);
+                        mCurrentAnimation.Time = (mCurrentAnimation.EndTime * mCurrentFrame) / totalFrames;
                     }
                 }
             }
@@ -205,6 +206,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils.spine
                 {
                     mCurrentAnimation = mSkeletonAnimation.state.SetAnimation(0, mCurrentAnimation.Animation, mCurrentAnimation.Loop);
                     mCurrentAnimation.TimeScale = 0;
+                    mCurrentAnimation.Time = (mCurrentAnimation.EndTime * currentFrame) / totalFrames;
                 }
             }
         }
