@@ -5,6 +5,7 @@ using Assets.Scripts.com.dravazo.framewok.core;
 using Assets.Scripts.com.dravazo.framewok.core.system.storage;
 using Scripts.com.game.rentevel.data;
 using Scripts.com.game.rentevel.database;
+using Scripts.com.game.rentevel.database.game_data;
 using Scripts.com.game.rentevel.persistence;
 using Scripts.com.game.trivia_engine.configuration;
 using UnityEngine;
@@ -79,6 +80,24 @@ namespace Game.Tests
             TV_Database.Instance.DB_GetQuestionsAndAnswers(EnumTV_Spectrum.Sebium, "gama_5", 2, g => group = g);
             Assert.Equal("drperez", signedIn);
             Assert.Equal((EnumTV_Spectrum.Sebium, 2, 7), (group.Spectrum, group.DifficultyGroup, group.Count));
+
+            // AtoDerm level 2 played now (208; the save's user array stands in for an earlier online sign-in)
+            // reaches the sheet, which held an older 740, at the next loader sync.
+            NPersistence_General general = NPersistence_Manager.Instance.General;
+            general.UserGameData = new dtTV_UserGameData[0];
+            NPersistence_Manager.Instance.General = general;
+            TV_DatabaseGameData played = new TV_DatabaseGameData(TV_Database.Instance);
+            played.AddOrUpdateLevel(EnumTV_Spectrum.AtoDerm, 4, 2, 40f, 208, EnumTV_GameLevel.Two, EnumTV_LevelStars.OneStar);
+            TV_Database.Instance.DB_SaveGameData("usuario", "drperez", "gama_2_data", 208, played.GetDataStreamInString(EnumTV_Spectrum.AtoDerm), null);
+            dtTV_DBSpectrum before = dtTV_DBSpectrum.Create(EnumTV_Spectrum.AtoDerm);
+            before.AddOrUpdateLevel(5, 1, 25f, 740, 100, EnumTV_GameLevel.Two, EnumTV_LevelStars.TwoStars);
+            using (Harness.StartService(out string sheets))
+            {
+                string path = Path.Combine(sheets, "usuario.csv");
+                File.WriteAllText(path, File.ReadAllText(path).Replace("drperez,1250,,", "drperez,740,," + TV_DatabaseGameData.GetHexDataFromSpectrumData(before)));
+                SyncLoader.Boot(folder);
+                Assert.True(Harness.Until(() => Game2RecordTests.FromHex(File.ReadAllLines(path)[1].Split(',')[3]).GetLevelGameData(EnumTV_GameLevel.Two).Score == 208, 900));
+            }
         }
 
         /// <summary>gama_1, level 1: the first row has three answers (correct 2), the second four (correct 3).</summary>

@@ -11,7 +11,7 @@ namespace Game.Tests
 {
     public class Game2RecordTests
     {
-        static dtTV_DBSpectrum FromHex(string hex) { return NMarshalCommon.GetStructFromByteArray<dtTV_DBSpectrum>(NCommon.HexaStringToByteArray(hex)); }
+        internal static dtTV_DBSpectrum FromHex(string hex) { return NMarshalCommon.GetStructFromByteArray<dtTV_DBSpectrum>(NCommon.HexaStringToByteArray(hex)); }
 
         [Fact]
         public void Doctor_ResultReachesGameData_ScoreHistory_AndTheService()

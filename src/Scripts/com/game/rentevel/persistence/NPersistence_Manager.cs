@@ -340,7 +340,7 @@ namespace Scripts.com.game.rentevel.persistence
 												bool isMoreUpdatedFromDB_1;
 												// Each spectrum keeps, level by level, whichever
 												// copy has the later ProcessedDate; the out flag is
-												// true if any database level won.
+												// true if a local level is newer or missing there.
 												ugdInPersistence.Spectrum_1 = CheckDateSpectrumLevels(ugdInPersistence.Spectrum_1, ugd_fromDatabase.Spectrum_1, out isMoreUpdatedFromDB_1);
 												bool isMoreUpdatedFromDB_2;
 												ugdInPersistence.Spectrum_2 = CheckDateSpectrumLevels(ugdInPersistence.Spectrum_2, ugd_fromDatabase.Spectrum_2, out isMoreUpdatedFromDB_2);
@@ -454,8 +454,8 @@ namespace Scripts.com.game.rentevel.persistence
 		}
 
 		/// <summary>
-		/// Looks up the player by name and handles every spectrum flagged as newer from the
-		/// database, then clears all twelve flags.
+		/// Looks up the player by name and sends every spectrum flagged as holding progress the
+		/// database lacks, then clears all twelve flags.
 		/// </summary>
 		private void SaveToCloudProgressFromUser(ref dtTV_UserGameData userGameDataFromDB)
 		{
@@ -673,8 +673,13 @@ namespace Scripts.com.game.rentevel.persistence
 			// Rules: if both sides exist, local levels are replaced by database levels with the
 			// same GameLevel when the local one is missing or has an older ProcessedDate, and
 			// database levels with no local match are added. If only the database side exists it
-			// is taken whole; if only the local side exists it is kept unchanged.
+			// is taken whole; if only the local side exists it is kept unchanged. The out flag is
+			// true if a local level is newer than the database's or missing there, so it is sent.
 			isMoreUpdatedFromDB = false;
+			for (int i = 0; ugd_persistence.Instanced && i < ugd_persistence.Levels.Count; i++)
+			{
+				isMoreUpdatedFromDB |= ugd_persistence.Levels[i].ProcessedDate > ugd_database.GetLevelGameData(ugd_persistence.Levels[i].GameLevel).ProcessedDate;
+			}
 			if (ugd_persistence.Instanced && ugd_database.Instanced)
 			{
 				for (int i = 0; i < ugd_persistence.Levels.Count; i++)
@@ -688,10 +693,9 @@ namespace Scripts.com.game.rentevel.persistence
 						{
 							if (lvl.Instanced && lvl_database.Instanced)
 							{
-								// Equal dates keep the local level and do not set the flag.
+								// Equal dates keep the local level.
 								if (lvl.ProcessedDate < lvl_database.ProcessedDate)
 								{
-									isMoreUpdatedFromDB = true;
 									lvl = lvl_database;
 								}
 							}
