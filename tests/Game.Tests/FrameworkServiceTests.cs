@@ -67,6 +67,21 @@ namespace Game.Tests
             Assert.Equal(new Vector3(1, 2, 0), copy.transform.localPosition);
             XmlDocument settings = WrapperReference.ResourceManager.LoadXml("/settings/tv_database.xml");
             Assert.Equal("tv-sheet", settings.SelectSingleNode("tv_database/ssid").InnerText);
+
+            // Two files with the same name in one frame each give their own content.
+            string root = Player.ResourcesRoot, temp = Path.Combine(Path.GetTempPath(), "fw-res-" + Guid.NewGuid().ToString("N"));
+            foreach (string folder in new[] { "turnos", "consultorio" })
+            {
+                Directory.CreateDirectory(Path.Combine(temp, "kernel", folder));
+                File.WriteAllText(Path.Combine(temp, "kernel", folder, "agenda.xml"), "<agenda>" + folder + "</agenda>");
+            }
+            Player.ResourcesRoot = temp;
+            try
+            {
+                Assert.Equal("turnos", WrapperReference.ResourceManager.LoadXml("kernel/turnos/agenda.xml").DocumentElement.InnerText);
+                Assert.Equal("consultorio", WrapperReference.ResourceManager.LoadXml("kernel/consultorio/agenda.xml").DocumentElement.InnerText);
+            }
+            finally { Player.ResourcesRoot = root; }
         }
 
         [Fact]
@@ -114,11 +129,15 @@ namespace Game.Tests
         {
             NTextCommandReader.Instance.ProcessText("<b>Hi</b> <i>you</i><u>!</u> <color=red>red</color> end", out string plain);
             Assert.Equal("Hi you! red end", plain);
+            NTextCommandReader.Instance.ProcessText("dosis <", out plain);
+            Assert.Equal("dosis <", plain);
 
             var field = new NTextfield("fw_text", "", "font", 48, 0.032f) { WrapTextOffset = 1f };
             field.Text = "<b>one</b> two three four five six seven";
             Assert.True(field.Text.Split('\n').Length > 1);
             Assert.Equal("one two three four five six seven", string.Join(" ", field.ProcessedText.Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries)));
+            field.Text = "presión 12 <";
+            Assert.Equal("presión 12 <", field.ProcessedText);
         }
 
         [Fact]
@@ -179,6 +198,8 @@ namespace Game.Tests
             string contentType = null;
             using var endpoint = new FwEndpoint((request, body) =>
             {
+                if (request.Url.AbsolutePath == "/array") return (200, "[1,2]");
+                if (request.Url.AbsolutePath == "/text") return (200, "not json");
                 if (request.HttpMethod != "POST") return (200, "{\"greeting\":\"hola\"}");
                 contentType = request.ContentType;
                 return (200, body);
@@ -188,12 +209,18 @@ namespace Game.Tests
             manager.CreateRequest(EnumNWWWType.Get, EnumNWWWContentType.Application_Json, endpoint.Url + "get", "get", r => results["get"] = r);
             manager.CreateRequest(EnumNWWWType.Post, EnumNWWWContentType.Application_Json, endpoint.Url + "post", "post",
                 new Dictionary<string, object> { ["user"] = "drperez", ["level"] = 3 }, r => results[(string)r.CustomObject] = r);
-            Assert.True(Drive(manager, () => results.Count == 2));
+            // Replies that are not a JSON object end their request once, as a failure.
+            var notObjects = new List<dtNWWWArgs>();
+            foreach (string path in new[] { "array", "text" })
+                manager.CreateRequest(EnumNWWWType.Get, EnumNWWWContentType.Application_Json, endpoint.Url + path, path, r => notObjects.Add(r));
+            Assert.True(Drive(manager, () => results.Count == 2 && notObjects.Count == 2));
+            Assert.All(notObjects, r => Assert.False(r.Success));
             Assert.Equal("hola", ((Dictionary<string, object>)results["get"].Result)["greeting"]);
             Assert.Equal("drperez", ((Dictionary<string, object>)results["post"].Result)["user"]);
             Assert.Equal("application/json", contentType);
             manager.Update(0f);
             Assert.Empty(manager.mRequests);
+            Assert.Equal(2, notObjects.Count);
         }
 
         [Fact]

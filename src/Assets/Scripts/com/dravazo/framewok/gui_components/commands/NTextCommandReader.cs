@@ -77,7 +77,8 @@ namespace Assets.Scripts.com.dravazo.framewok.gui_components.commands
 
                 switch (currentChar)
                 {
-                    case '<':
+                    // A '<' with nothing after it is plain text, copied by the default case.
+                    case '<' when (i + 1) < length:
                         // "</" marks a closing tag. Any other '<' is treated as an opening tag.
                         bool IsFinishCommad = nextChar == '/';
                         closureCommand = IsFinishCommad ? NEnumClosureCommands.EndStartClosureCommand : NEnumClosureCommands.None;

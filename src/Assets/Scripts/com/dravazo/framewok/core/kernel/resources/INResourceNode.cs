@@ -21,6 +21,8 @@ namespace Assets.Scripts.com.dravazo.framewok.core.kernel.resources
 
         string FileName { get; }
 
+        string Path { get; }
+
         Assets.Scripts.com.dravazo.framewok.core.kernel.resources.data.EnumNResource ResourceType { get; }
 
         NSceneResourceGroup Parent { get; }

@@ -26,14 +26,11 @@ namespace Assets.Scripts.com.dravazo.framewok.core.kernel.resources
         }
 
         /// <summary>
-        /// The cache is matched by file name only, so two paths with the same file name in
-        /// different folders return the first node loaded, whatever its type.
+        /// The cache is matched by path, so a path loaded again returns the first node loaded for
+        /// it, whatever its type.
         /// </summary>
         public INResourceNode GetOrLoadResource<T>(string path) where T : Object
         {
-            string fileName = string.Empty;
-            NCommon.RetrieveFilenameFromPath(path, out fileName);
-
             bool loaded = false;
             INResourceNode availableResource = null;
 
@@ -41,7 +38,7 @@ namespace Assets.Scripts.com.dravazo.framewok.core.kernel.resources
             {
                 INResourceNode node = this.mResourcesNodes[i];
 
-                if (node.FileName == fileName)
+                if (node.Path == path)
                 {
                     loaded = true;
                     availableResource = node;

@@ -26,6 +26,8 @@ namespace Assets.Scripts.com.dravazo.framewok.core.kernel.resources
 
         private string mFileName;
 
+        private string mPath;
+
         private T mResourceObject;
 
         private EnumNResource mResourceType;
@@ -72,6 +74,11 @@ namespace Assets.Scripts.com.dravazo.framewok.core.kernel.resources
             get { return this.mFileName; }
         }
 
+        public string Path
+        {
+            get { return this.mPath; }
+        }
+
         public UnityEngine.Object ResourceObject
         {
             get { return this.mResourceObject; }
@@ -89,6 +96,7 @@ namespace Assets.Scripts.com.dravazo.framewok.core.kernel.resources
 
         public void Load(string path)
         {
+            this.mPath = path;
             NCommon.RetrieveFilenameFromPath(path, out this.mFileName);
 
             switch (this.mResourceType)

@@ -92,12 +92,11 @@ namespace Assets.Scripts.com.dravazo.framewok.utils.www.requests
                     {
                         case EnumNWWWContentType.Application_Json:
                             System.IO.StringReader sr = new System.IO.StringReader(mWWW.text);
-                            // The reply's top level must be a JSON object, since it is cast to a
-                            // dictionary.
-                            Dictionary<String, object> data = (Dictionary<String, object>)MiniJSON.Json.Deserialize(sr);
+                            // A reply whose top level is not a JSON object ends the request as a failure.
+                            Dictionary<String, object> data = MiniJSON.Json.Deserialize(sr) as Dictionary<String, object>;
 
                             dtNWWWArgs args;
-                            args.Success = true;
+                            args.Success = data != null;
                             args.Result = data;
                             args.CustomObject = mCustomObject;
                             if (mCallbackResult != null)
