@@ -4,6 +4,7 @@ using Assets.Scripts.com.dravazo.framewok.utils;
 using Assets.Scripts.com.game.scenes;
 using Assets.Scripts.com.game.scenes.data;
 using Scripts.com.game.rentevel.data;
+using Scripts.com.game.rentevel.persistence;
 using Scripts.com.game.trivia_engine.configuration;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -61,6 +62,19 @@ namespace Game.Tests
             EndAnimation("GOP_Master");
             Assert.True(Harness.Until(() => Scene is NScene_Metamap));
             Assert.Equal("anim_metamap_disappear", Get("GOP_Spectrums/spMM_content_atoderm").GetComponent<NAnimationController>().CurrentState);
+
+            // Persistence: saved doctors without game data get no row, and the places count only the rows shown.
+            Start(NEnumScenes.TV_Metamap, FromLogin(), data =>
+            {
+                TV_StaticSettings.ConnectionStatus = EnumTV_ConnectionStatus.Persistence;
+                NPersistence_General general = NPersistence_Manager.Instance.General;
+                general.Doctors = new[] { new dtTV_UserData { Name = "Ana", LastName = "Gil", UserName = "drgil" }, TV_StaticSettings.UserData, new dtTV_UserData { Name = "Eva", LastName = "Sanz", UserName = "drsanz" }, new dtTV_UserData { Name = "Juan", LastName = "Ruiz", UserName = "drruiz", Sex = EnumTV_UserSex.Male } };
+                general.UserGameData = new[] { new dtTV_UserGameData { UserName = "drperez", TotalScore = 1250 }, new dtTV_UserGameData { UserName = "drruiz", TotalScore = 300 } };
+                NPersistence_Manager.Instance.General = general;
+            });
+            rows = Get("GOP_Metamap/Ranking/RankingPopUp/Content").transform;
+            Assert.Equal(new[] { "1 Dr. Luis Perez", "2 Dr. Juan Ruiz" }, Enumerable.Range(0, rows.childCount).Select(i => NUnityUtils.GetChildFromParent(rows.GetChild(i).gameObject, "Rank").GetComponent<TextMesh>().text + " " + rows.GetChild(i).gameObject.name));
+            Assert.Equal("1", Text("GOP_Metamap/Ranking/RankingPopUp/Yo/Rank"));
         }
 
         [Fact]

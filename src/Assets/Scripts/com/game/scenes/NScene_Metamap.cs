@@ -1289,7 +1289,11 @@ namespace Assets.Scripts.com.game.scenes {
 			// The template is active while rows are cloned, so each clone is active, and it is
 			// turned off again afterwards.
 			mRankingRowFormat.SetActive(true);
+			int place = 0;
 			for (int i = 0; i < arg2.Length; i++) {
+				if (string.IsNullOrEmpty(arg2[i].UserName))
+					continue;
+				place++;
 				string sex;
 				// Any value other than "m" gets the "Dra. " title.
 				if(arg2[i].Sex == "m") {
@@ -1299,12 +1303,12 @@ namespace Assets.Scripts.com.game.scenes {
 					sex = "Dra. ";
 				}
 				sex = sex + arg2[i].Name + " " + arg2[i].LastName;
-				AddRanking(i + 1, sex, arg2[i].Score);
+				AddRanking(place, sex, arg2[i].Score);
 				// The player is found by user name. If they are not in the list, their place and
 				// score both show 0.
 				if (arg2[i].UserName == TV_StaticSettings.UserData.UserName) {
 					myScore = arg2[i].Score;
-					myPlaceInTable = i + 1;
+					myPlaceInTable = place;
 				}
 			}
 			mRankingRowFormat.SetActive(false);
