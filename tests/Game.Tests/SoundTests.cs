@@ -7,6 +7,7 @@ using Assets.Scripts.com.dravazo.framewok.core;
 using Assets.Scripts.com.dravazo.framewok.utils;
 using Assets.Scripts.com.game.scenes.data;
 using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 namespace Game.Tests
@@ -32,12 +33,16 @@ namespace Game.Tests
             Assert.Equal(0f, fx.AudioSource.volume);
 
             sm.SetVolumeCategoryState("music", 0.5f);
+            NSoundInstance pad = sm.PlaySound("sounds/pad", "music", true, 0.8f, false, 300);
             Harness.Frames(10, 0.05f);
             Assert.True(click.IsAvailable);
             Assert.Equal(1f, fx.AudioSource.volume, 3);
             Assert.Equal(0.4f, music.AudioSource.volume, 3);
+            Assert.Equal(0.4f, pad.AudioSource.volume, 3);
 
             music.FadeOut(200);
+            Harness.Frames(1, 0.05f);
+            Assert.Equal(0.4f, music.AudioSource.volume, 3);
             Harness.Frames(8, 0.05f);
             Assert.True(music.IsAvailable);
             Assert.False(music.AudioSource.isPlaying);
@@ -99,12 +104,21 @@ namespace Game.Tests
         [Fact]
         public void BlowDetector_ReadsTheSilentMicrophoneWithoutBlowing()
         {
+            Player.Reset();
             var go = new GameObject("mic");
             var blow = new NSoundProcessing_Blowing(go);
             for (int i = 0; i < 10; i++) blow.Update(1f / 30f);
             Assert.True(go.GetComponent<AudioSource>().isPlaying);
             Assert.Equal(-160f, blow.mDb_Value);
             Assert.False(blow.IsBlowing);
+
+            // Past the 5 s interval a tone at bin 20 (2344 cycles over the 5 s clip, about 469 Hz) is still analysed.
+            for (int i = 0; i < 160; i++) { Harness.Frames(1); blow.Update(1f / 30f); }
+            var tone = new float[5 * 48000];
+            for (int i = 0; i < tone.Length; i++) tone[i] = Mathf.Sin(2f * Mathf.PI * 2344 * i / tone.Length);
+            go.GetComponent<AudioSource>().clip.SetData(tone, 0);
+            blow.Update(1f / 30f);
+            Assert.Equal(469f, blow.mPitch_Value, 0);
         }
     }
 }

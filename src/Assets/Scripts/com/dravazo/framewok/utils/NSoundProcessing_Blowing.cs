@@ -106,7 +106,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils {
 			int maxIndex = 0;
 
 			for (int i = 0; i < SAMPLECOUNT; i++){
-				if((mSpectrum[i] > maxValue) || (mSpectrum[i] > THRESHOLD)){
+				if((mSpectrum[i] > maxValue) && (mSpectrum[i] > THRESHOLD)){
 					maxValue = mSpectrum[i];
 					maxIndex = i;
 				}
@@ -170,10 +170,12 @@ namespace Assets.Scripts.com.dravazo.framewok.utils {
 			if(mITime!=null)
 				mITime.Update(dt);
 
-			// While waiting, the source is kept playing but muted, and no analysis runs.
+			// While waiting, the source is kept playing but muted, and no analysis runs; the wait
+			// ends once the microphone records again.
 			if(mWaitForTheMicrophone){
 				mAudioSource.Play();
 				mAudioSource.mute = true;
+				mWaitForTheMicrophone = Microphone.GetPosition(mCurrentMicrophoneDevice) <= 0;
 			}else{
 				AnalyzeSound();
 				DeriveBlow();

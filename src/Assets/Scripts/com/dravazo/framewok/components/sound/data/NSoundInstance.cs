@@ -92,9 +92,7 @@ namespace Assets.Scripts.com.dravazo.framewok.components.sound.data
             set
             {
                 mVolume = value;
-                // Writes the raw volume with no master or category factor; fades use this, so
-                // during a fade the master and category volumes do not apply.
-                mAudioSource.volume = mVolume;
+                mAudioSource.volume = mVolume * mSoundManager.Volume * mVolumeCategory;
             }
         }
 
