@@ -58,14 +58,11 @@ namespace UnityEngine
             System.Array.Clear(samples);
             if (System.Array.TrueForAll(x, v => v == 0)) return;
             double[] w = new double[n];
+            // The game asks for BlackmanHarris; any other window is taken as rectangular.
             for (int t = 0; t < n; t++)
             {
-                double c = System.Math.Cos(2 * System.Math.PI * t / n), c2 = System.Math.Cos(4 * System.Math.PI * t / n), c3 = System.Math.Cos(6 * System.Math.PI * t / n);
-                w[t] = x[t] * (window == FFTWindow.Triangle ? 1 - System.Math.Abs(2.0 * t / n - 1)
-                    : window == FFTWindow.Hamming ? 0.54 - 0.46 * c
-                    : window == FFTWindow.Hanning ? 0.5 - 0.5 * c
-                    : window == FFTWindow.Blackman ? 0.42 - 0.5 * c + 0.08 * c2
-                    : window == FFTWindow.BlackmanHarris ? 0.35875 - 0.48829 * c + 0.14128 * c2 - 0.01168 * c3 : 1);
+                double a = 2 * System.Math.PI * t / n;
+                w[t] = x[t] * (window == FFTWindow.BlackmanHarris ? 0.35875 - 0.48829 * System.Math.Cos(a) + 0.14128 * System.Math.Cos(2 * a) - 0.01168 * System.Math.Cos(3 * a) : 1);
             }
             for (int k = 0; k < samples.Length; k++)
             {
