@@ -95,17 +95,16 @@ namespace Assets.Scripts.com.dravazo.framewok.utils.spine
                     // Resets the pass counter so frames are counted again from the first pass.
                     mLoopCount_Main = 0;
                     float totalFrames = DefaultFrameRate * mCurrentAnimation.EndTime;
-                    // Reduces to frame / 30 seconds: with EndTime 2, totalFrames is 60 and frame
-                    // 15 gives Time 0.5.
-                    mCurrentAnimation.Time = (mCurrentAnimation.EndTime * mCurrentFrame) / totalFrames;
 
                     // When the track has been cleared, the animation is set again so the seek
                     // still shows, except at the final frame.
                     if (mSkeletonAnimation.state.GetCurrent(0) == null && mCurrentFrame != totalFrames)
                     {
                         mCurrentAnimation = mSkeletonAnimation.state.SetAnimation(0, mCurrentAnimation.Animation, mCurrentAnimation.Loop);
-                        mCurrentAnimation.Time = (mCurrentAnimation.EndTime * mCurrentFrame) / totalFrames;
                     }
+                    // Reduces to frame / 30 seconds: with EndTime 2, totalFrames is 60 and frame
+                    // 15 gives Time 0.5.
+                    mCurrentAnimation.Time = (mCurrentAnimation.EndTime * mCurrentFrame) / totalFrames;
                 }
             }
         }
@@ -200,14 +199,13 @@ namespace Assets.Scripts.com.dravazo.framewok.utils.spine
             if (mCurrentAnimation != null)
             {
                 float totalFrames = DefaultFrameRate * mCurrentAnimation.EndTime;
-                mCurrentAnimation.Time = (mCurrentAnimation.EndTime * currentFrame) / totalFrames;
 
                 if (mSkeletonAnimation.state.GetCurrent(0) == null && currentFrame != totalFrames)
                 {
                     mCurrentAnimation = mSkeletonAnimation.state.SetAnimation(0, mCurrentAnimation.Animation, mCurrentAnimation.Loop);
                     mCurrentAnimation.TimeScale = 0;
-                    mCurrentAnimation.Time = (mCurrentAnimation.EndTime * currentFrame) / totalFrames;
                 }
+                mCurrentAnimation.Time = (mCurrentAnimation.EndTime * currentFrame) / totalFrames;
             }
         }
         /// <summary>
