@@ -13,9 +13,15 @@ namespace UnityEngine
         public AnimationClip clip { get; internal set; }
     }
 
+    public struct AnimatorStateInfo
+    {
+        public float normalizedTime { get; internal set; }
+    }
+
     public class Animator : Behaviour
     {
         AnimationClip mClip;
+        float mNormalizedTime;
 
         public float speed { get; set; } = 1;
         public float playbackTime { get; set; }
@@ -25,8 +31,10 @@ namespace UnityEngine
         {
             if (mClip == null || mClip.name != stateName)
                 mClip = new AnimationClip { name = stateName };
-            playbackTime = normalizedTime * mClip.length;
+            mNormalizedTime = normalizedTime;
         }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { normalizedTime = mNormalizedTime };
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) =>
             mClip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = mClip } };

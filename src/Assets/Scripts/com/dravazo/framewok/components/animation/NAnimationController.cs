@@ -155,8 +155,8 @@ namespace Assets.Scripts.com.dravazo.framewok.components.animation
 		}
 		
 		/// <summary>
-		/// The frame comes from playbackTime: at 30 fps, a 2 s clip has 60 frames, and a
-		/// playbackTime of 1 s gives frame 30.
+		/// The frame comes from the state's normalized time: at 30 fps, a 2 s clip has 60 frames,
+		/// and a normalized time of 0.5 gives frame 30.
 		/// </summary>
 		public int CurrentFrame{
 			get{
@@ -166,7 +166,7 @@ namespace Assets.Scripts.com.dravazo.framewok.components.animation
 					var myAnimatorClip = clipInfo[0];
 					var myAnimationClip = myAnimatorClip.clip;
 					var totalFrames = myAnimationClip.frameRate*myAnimationClip.length;
-					frame = (int)((mAnimator.playbackTime/myAnimationClip.length)*totalFrames);
+					frame = (int)(mAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime*totalFrames);
 				}
 				return frame;
 			}
