@@ -95,10 +95,21 @@ namespace Game.Tests
                 new dtNSoundNodeEditor { AudioClip = Resources.Load<AudioClip>("sounds/a") },
                 new dtNSoundNodeEditor { AudioClip = Resources.Load<AudioClip>("sounds/b"), Loop = true }
             };
+            // A node's own pan is kept with the master pan at its default of 0.
+            NSoundInstance voice = sm.PlaySoundSequence(dtNSoundReproductableNode.Create("sounds/v1", false, 1, 1, 0.5f), dtNSoundReproductableNode.Create("sounds/v2", false, 1, 1, -0.5f));
+            Assert.Equal(0.5f, voice.AudioSource.panStereo);
+            // Played with a category and a finish callback, the later nodes keep both.
+            AudioSource finished = null;
+            typeof(NSoundInstance).GetMethod("Play", BindingFlags.NonPublic | BindingFlags.Instance, new[] { typeof(string), typeof(bool), typeof(int), typeof(System.Action<AudioSource>) })
+                .Invoke(voice, new object[] { "voice", false, NSoundInstance.NoFadeIn, (System.Action<AudioSource>)(s => finished = s) });
             Harness.Frames(2);
             Assert.Equal("loop", seq.Name);
             Assert.True(seq.AudioSource.isPlaying);
             Assert.Equal("b", list.GetComponent<AudioSource>().clip.name);
+            Assert.Equal("voice", voice.Category);
+            Assert.Equal(-0.5f, voice.AudioSource.panStereo);
+            Harness.Frames(1);
+            Assert.Same(voice.AudioSource, finished);
         }
 
         [Fact]

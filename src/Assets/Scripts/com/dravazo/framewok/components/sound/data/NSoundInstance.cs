@@ -248,9 +248,8 @@ namespace Assets.Scripts.com.dravazo.framewok.components.sound.data
             mAudioSource.loop = isLoop;
             mAudioSource.volume = mVolume * mSoundManager.Volume * mVolumeCategory;
             mAudioSource.pitch = mPitch * mSoundManager.Pitch;
-            // Pan is multiplied by the master pan, so with the default master pan of 0 every sound
-            // plays centered.
-            mAudioSource.panStereo = mPanStereo * mSoundManager.PanStereo;
+            // Pan is offset by the master pan, so the default master pan of 0 keeps the sound's own.
+            mAudioSource.panStereo = mPanStereo + mSoundManager.PanStereo;
 
             if ((fadeIn_TimeMS != NoFadeIn) && (fadeIn_TimeMS != 0))
             {
@@ -394,8 +393,8 @@ namespace Assets.Scripts.com.dravazo.framewok.components.sound.data
                                           node.Pitch,
                                           node.StereoPan);
 
-                                // Later nodes play with an empty category and no fade.
-                                Play(node.Loop);
+                                // Later nodes keep the category and finish callback, with no fade.
+                                Play(mCategoryName, node.Loop, NoFadeIn, mOnFinishCallback);
                             }
                             else
                             {
@@ -451,7 +450,7 @@ namespace Assets.Scripts.com.dravazo.framewok.components.sound.data
 
                     if (mOld_MasterPanStereo != newPanStereo)
                     {
-                        mAudioSource.panStereo = mPanStereo * mSoundManager.PanStereo;
+                        mAudioSource.panStereo = mPanStereo + mSoundManager.PanStereo;
                     }
 
                     mOld_MasterVolume = newVolume;
