@@ -158,13 +158,17 @@ namespace Assets.Scripts.com.dravazo.framewok.components.behaviours
 		/// </summary>
 		public void StartEarthquake()
 		{
+			// The rest position is read again here, so moving the object between shakes is kept;
+			// a shake still running keeps its rest position, not the shaken one.
+			if(!mCanPlay)
+			{
+				mGOInitX = X;
+				mGOInitY = Y;
+			}
 			mCanPlay = true;
 			mFinished = false;
 			mEarthquakeTimeCounter = 0.0f;
 			mFactorAngularVelocity = 0.0f;
-			// The rest position is read again here, so moving the object between shakes is kept.
-			mGOInitX = X;
-			mGOInitY = Y;
 			if(mOnStart != null)				mOnStart(EnumNBehaviourComponent.Start, this);
 		}
 
