@@ -4,6 +4,7 @@ using Assets.Scripts.com.dravazo.framewok.components.animation;
 using Assets.Scripts.com.dravazo.framewok.components.behaviours;
 using Assets.Scripts.com.dravazo.framewok.components.behaviours.data;
 using Assets.Scripts.com.dravazo.framewok.components.camera;
+using Assets.Scripts.com.dravazo.framewok.components.utils.helpers;
 using Assets.Scripts.com.dravazo.framewok.core.math;
 using Assets.Scripts.com.dravazo.framewok.core.math.interpolators;
 using Assets.Scripts.com.dravazo.framewok.utils.spine;
@@ -95,6 +96,17 @@ namespace Game.Tests
             Assert.True(Harness.Until(() => events.Contains(EnumNB_AlphaIterator.BEV_DOWN), 60));
             Assert.Equal(0f, sr.color.a);
             Assert.Equal(new[] { EnumNB_AlphaIterator.BEV_INITIAL_WAIT, EnumNB_AlphaIterator.BEV_UP, EnumNB_AlphaIterator.BEV_DOWN }, events);
+
+            // The settings utility keeps its last values while a field is cleared or half typed.
+            var utility = new NAlphaIterator(go);
+            utility.Update(0.03f);
+            utility.GUIs.Find(g => g.Id == "speed").Value = "";
+            utility.GUIs.Find(g => g.Id == "waitTime").Value = "5-";
+            utility.Update(0.03f);
+            Assert.Equal((1f, 1000f), (utility.Speed, utility.WaitTime));
+            utility.GUIs.Find(g => g.Id == "speed").Value = "2.5";
+            utility.Update(0.03f);
+            Assert.Equal(2.5f, utility.Speed);
         }
 
         [Fact]
@@ -114,6 +126,12 @@ namespace Game.Tests
             Assert.NotEqual(2f, go.transform.localPosition.x);
             Harness.Frames(10);
             Assert.Equal(new[] { EnumNBehaviourComponent.Start, EnumNBehaviourComponent.End }, events);
+            Assert.Equal(new Vector3(2, 3, 0), go.transform.localPosition);
+            // Started again mid-shake, it still comes to rest where it began.
+            quake.StartEarthquake();
+            Harness.Frames(2);
+            quake.StartEarthquake();
+            Harness.Frames(10);
             Assert.Equal(new Vector3(2, 3, 0), go.transform.localPosition);
 
             Camera camera = Camera.main;

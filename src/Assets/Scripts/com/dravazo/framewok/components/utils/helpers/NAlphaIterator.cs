@@ -22,11 +22,13 @@ namespace Assets.Scripts.com.dravazo.framewok.components.utils.helpers {
             base.Update (dt);
 
             // Parsing with the invariant culture makes "1.0" work under any locale; text that is
-            // not a number throws on each frame the utility is active.
-            Speed = float.Parse(GetValue("speed").ToString(), NumberStyles.Float, CultureInfo.InvariantCulture);
+            // not a number (a cleared or half-typed field) keeps the last value.
+            float lSpeed;
+            int lWaitTime;
+            if (float.TryParse(GetValue("speed").ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out lSpeed)) Speed = lSpeed;
             // Parsed with the current culture and as a whole number, unlike Speed; "1000" gives
             // 1000.
-            WaitTime = int.Parse(GetValue("waitTime").ToString());
+            if (int.TryParse(GetValue("waitTime").ToString(), out lWaitTime)) WaitTime = lWaitTime;
 
             // Logs on every active frame.
             WrapperReference.Log("Speed: " + Speed + " waitTime: " + WaitTime);
