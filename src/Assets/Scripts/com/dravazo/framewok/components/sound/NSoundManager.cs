@@ -649,9 +649,12 @@ namespace Assets.Scripts.com.dravazo.framewok.components.sound
         {
             try
             {
-                // If the manager never registered, mMainSoundManager is null and the whole cleanup
-                // is skipped through the catch.
-                mMainSoundManager.Internal_RemoveSoundManager(this);
+                // A manager that never registered has no main sound manager to leave, but still
+                // frees its instances.
+                if (mMainSoundManager != null)
+                {
+                    mMainSoundManager.Internal_RemoveSoundManager(this);
+                }
 
                 for (int m = 0; m < mSoundManagedNodes.Count; ++m)
                 {

@@ -24,8 +24,6 @@ namespace Assets.Scripts.com.dravazo.framewok.components.utils {
             // fixed when the component is constructed; types added later through reflection emit
             // are not seen.
             foreach (Type lType in Assembly.GetExecutingAssembly().GetTypes()) {
-                // A type that declares nested types is only checked by its nested types, so its
-                // own base class is never tested on this branch.
                 Type[] lArray = lType.GetNestedTypes();
                 if (lArray.Length > 0) {
                     // Do the loop cause child classes can be declare as Namespaces in an optional wat
@@ -37,12 +35,11 @@ namespace Assets.Scripts.com.dravazo.framewok.components.utils {
                             AddSubComponent(lType);
                         }
                     }
-                } else {
-                    // Only direct subclasses match; a class deriving from a subclass of
-                    // NBaseUtility is not registered.
-                    if (lType.BaseType == lUBaseClass) {
-                        AddSubComponent(lType);
-                    }
+                }
+                // Only direct subclasses match; a class deriving from a subclass of
+                // NBaseUtility is not registered.
+                if (lType.BaseType == lUBaseClass) {
+                    AddSubComponent(lType);
                 }
             }
         }
