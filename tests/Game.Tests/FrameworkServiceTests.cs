@@ -131,6 +131,10 @@ namespace Game.Tests
             Assert.Equal("Hi you! red end", plain);
             NTextCommandReader.Instance.ProcessText("dosis <", out plain);
             Assert.Equal("dosis <", plain);
+            NTextCommandReader.Instance.ProcessText("dosis </", out plain);
+            Assert.Equal("dosis </", plain);
+            NTextCommandReader.Instance.ProcessText("<cm>5</cm> <color=red", out plain);
+            Assert.Equal("cm5cm color=red", plain);
 
             var field = new NTextfield("fw_text", "", "font", 48, 0.032f) { WrapTextOffset = 1f };
             field.Text = "<b>one</b> two three four five six seven";

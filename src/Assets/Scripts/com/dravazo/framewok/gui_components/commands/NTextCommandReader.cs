@@ -77,8 +77,8 @@ namespace Assets.Scripts.com.dravazo.framewok.gui_components.commands
 
                 switch (currentChar)
                 {
-                    // A '<' with nothing after it is plain text, copied by the default case.
-                    case '<' when (i + 1) < length:
+                    // A '<' or "</" with nothing after it is plain text, copied by the default case.
+                    case '<' when (i + 1) < length && (nextChar != '/' || (i + 2) < length):
                         // "</" marks a closing tag. Any other '<' is treated as an opening tag.
                         bool IsFinishCommad = nextChar == '/';
                         closureCommand = IsFinishCommad ? NEnumClosureCommands.EndStartClosureCommand : NEnumClosureCommands.None;
@@ -182,6 +182,10 @@ namespace Assets.Scripts.com.dravazo.framewok.gui_components.commands
 
                 while (loop)
                 {
+                    // Text that ends before a known name or its '>' holds no tag: i goes back to
+                    // the name's first letter, so the letters pass through as for "<x>".
+                    if (i >= text.Length) { i = newIndex; break; }
+
                     // Reads the tag one character at a time until the accumulated text equals a
                     // known command name.
                     char c = text[i++];
@@ -202,7 +206,7 @@ namespace Assets.Scripts.com.dravazo.framewok.gui_components.commands
                                 // Opening tags with properties keep looping to collect everything
                                 // up to '>' as the value. For example, <color color="blue"> gives
                                 // the value color="blue". A closing tag ends at its '>'.
-                                loop = singleCommand.HasProperties && text[i - 1] != '>';
+                                loop = singleCommand.HasProperties && (i > text.Length || text[i - 1] != '>');
                                 hasProperties = loop;
                                 break;
                             }
