@@ -10,12 +10,14 @@ using System.Threading.Tasks;
 using System.Xml;
 using Assets.Scripts.com.dravazo.framework.modules;
 using Assets.Scripts.com.dravazo.framewok.core;
+using Assets.Scripts.com.dravazo.framewok.core.kernel.resources;
 using Assets.Scripts.com.dravazo.framewok.gui_components;
 using Assets.Scripts.com.dravazo.framewok.gui_components.commands;
 using Assets.Scripts.com.dravazo.framewok.modules.google_api;
 using Assets.Scripts.com.dravazo.framewok.utils.www;
 using Assets.Scripts.com.dravazo.framewok.utils.www.data;
 using Assets.Scripts.com.dravazo.framewok.utils.www.requests;
+using Assets.Scripts.com.game.scenes.data;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -62,6 +64,11 @@ namespace Game.Tests
             GameObject prefab = WrapperReference.ResourceManager.LoadPreFab("prefabs/Popup");
             Assert.Same(prefab, WrapperReference.ResourceManager.LoadPreFab("prefabs/Popup"));
             Assert.Equal("Click", WrapperReference.ResourceManager.LoadSound("sounds/Click").name);
+            // A clip and a prefab at one path are two assets; a material node loads a material.
+            Assert.Equal("Click", WrapperReference.ResourceManager.LoadPreFab("sounds/Click").name);
+            INResourceNode material = new NSceneResourceGroup(null, NEnumScenes.Test).GetOrLoadResource<Material>("materials/Glow");
+            Assert.Equal("Glow", Assert.IsType<Material>(material.ResourceObject).name);
+            Assert.False(material.DestroyImmediatly);
             GameObject copy = WrapperReference.InstantiatePreFab("prefabs/Popup", new Vector3(1, 2, 0));
             Assert.Equal("Popup(Clone)", copy.name);
             Assert.Equal(new Vector3(1, 2, 0), copy.transform.localPosition);

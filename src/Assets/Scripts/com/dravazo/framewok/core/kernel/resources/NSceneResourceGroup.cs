@@ -26,8 +26,8 @@ namespace Assets.Scripts.com.dravazo.framewok.core.kernel.resources
         }
 
         /// <summary>
-        /// The cache is matched by path, so a path loaded again returns the first node loaded for
-        /// it, whatever its type.
+        /// The cache is matched by path and type, so a path loaded again as the same type returns
+        /// the first node loaded for it.
         /// </summary>
         public INResourceNode GetOrLoadResource<T>(string path) where T : Object
         {
@@ -38,7 +38,7 @@ namespace Assets.Scripts.com.dravazo.framewok.core.kernel.resources
             {
                 INResourceNode node = this.mResourcesNodes[i];
 
-                if (node.Path == path)
+                if (node.Path == path && node is NSceneResourceNode<T>)
                 {
                     loaded = true;
                     availableResource = node;

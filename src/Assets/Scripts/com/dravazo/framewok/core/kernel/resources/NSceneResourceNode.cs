@@ -15,6 +15,7 @@ namespace Assets.Scripts.com.dravazo.framewok.core.kernel.resources
         private static Type TP_TextAsset = typeof(TextAsset);
         private static Type TP_GameObject = typeof(GameObject);
         private static Type TP_AudioClip = typeof(AudioClip);
+        private static Type TP_Material = typeof(Material);
 
         #endregion DECLARATIONS
 
@@ -44,7 +45,7 @@ namespace Assets.Scripts.com.dravazo.framewok.core.kernel.resources
 
             Type type = typeof(T);
 
-            // For a type other than these three, the resource type keeps its default value.
+            // For a type other than these four, the resource type keeps its default value.
             if (type == TP_TextAsset)
             {
                 this.mResourceType = EnumNResource.XML;
@@ -56,6 +57,10 @@ namespace Assets.Scripts.com.dravazo.framewok.core.kernel.resources
             else if (type == TP_AudioClip)
             {
                 this.mResourceType = EnumNResource.AudioClip;
+            }
+            else if (type == TP_Material)
+            {
+                this.mResourceType = EnumNResource.Material;
             }
         }
 
@@ -122,14 +127,21 @@ namespace Assets.Scripts.com.dravazo.framewok.core.kernel.resources
                         this.mResourceObject = NCommon.CastGenericTypeToAStrongType<T>(Resources.Load(path, TP_AudioClip) as AudioClip);
                     }
                     break;
+
+                case EnumNResource.Material:
+                    {
+                        this.mResourceObject = NCommon.CastGenericTypeToAStrongType<T>(Resources.Load(path, TP_Material) as Material);
+                    }
+                    break;
             }
         }
 
         public void Free()
         {
-            // Resources.UnloadAsset does not accept GameObjects, so freeing a prefab node is not
-            // supported.
-            Resources.UnloadAsset(this.mResourceObject);
+            // Resources.UnloadAsset does not accept GameObjects, so a prefab node only drops its
+            // reference and Resources.UnloadUnusedAssets releases the prefab.
+            if (this.mResourceType != EnumNResource.PreFab)
+                Resources.UnloadAsset(this.mResourceObject);
             this.mResourceObject = null;
         }
     }
