@@ -162,6 +162,13 @@ namespace Game.Tests
             Harness.Boot("TV_Test", Fw.TestLevel);
             var google = WrapperReference.ModuleManager.InitializeModule<NGoogleApiPackage>(EnumNModuleType.GoogleApi, server.Url);
 
+            // A second Connect while the first is validating gets the same answer, not true at once.
+            bool? first = null, second = null;
+            NGoogle_Spreadsheet wrong = google.ConnectWithSpreadsheet("tv-sheet", "visitante", "bad-pass", ok => first = ok);
+            Fw.Call(wrong, "Connect", "bad-pass", (Action<bool>)(ok => second = ok));
+            Assert.True(Harness.Until(() => first != null && second != null));
+            Assert.Equal((false, false), (first.Value, second.Value));
+
             NGoogle_Spreadsheet sheet = null;
             Assert.True(Await<bool>(done => sheet = google.ConnectWithSpreadsheet("tv-sheet", "visitante", "tv-pass", done)));
             Assert.True(Await<bool>(done => sheet.ValidateCredentials(done)));

@@ -68,8 +68,8 @@ namespace Assets.Scripts.com.dravazo.framewok.modules.google_api
 		}
 
 		/// <summary>
-		/// Only one validation runs at a time; a call while connected or still validating reports
-		/// true without contacting the service.
+		/// Only one validation runs at a time; a call while still validating gets that validation's
+		/// result, and a call while connected reports true without contacting the service.
 		/// </summary>
 		internal void Connect( string password, Action<bool> onConnectedCallback )
 		{
@@ -100,6 +100,10 @@ namespace Assets.Scripts.com.dravazo.framewok.modules.google_api
 						mOnConnectedCallback = null;
 					}
 				});
+			}
+			else if ( mValidatingCredentials )
+			{
+				mOnConnectedCallback += onConnectedCallback;
 			}
 			else
 			{
