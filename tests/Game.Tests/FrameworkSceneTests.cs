@@ -41,7 +41,7 @@ namespace Game.Tests
                 new GameObject("LoaderCamera").AddComponent<Camera>().transform.parent = root;
                 var parent = new GameObject("GOP_Parent_Loader");
                 parent.transform.parent = root;
-                new GameObject("spBlackMask_Loader").AddComponent<SpriteRenderer>().transform.parent = parent.transform;
+                new GameObject("spBlackMask_Loader") { layer = 4 }.AddComponent<SpriteRenderer>().transform.parent = parent.transform;
             };
         }
 
@@ -132,6 +132,8 @@ namespace Game.Tests
             var loadedIn = new List<NBaseScene>();
             WrapperReference.ChangeSceneAsyncWithLoader(NEnumScenes.Test, NEnumScenes.Transition, () => loadedIn.Add(Fw.Scenes.CurrentScene));
             Assert.True(Harness.Until(() => Fw.Scenes.CurrentLoaderScene is NScene_Transition));
+            // The loader's objects move to the layer its camera renders, from any layer.
+            Assert.Equal(1, GameObject.Find("spBlackMask_Loader").layer);
             Assert.True(Harness.Until(() => Fw.Scenes.CurrentScene != before));
             Assert.IsType<NScene_Test>(Fw.Scenes.CurrentScene);
             Assert.Same(Fw.Scenes.CurrentScene, Assert.Single(loadedIn));

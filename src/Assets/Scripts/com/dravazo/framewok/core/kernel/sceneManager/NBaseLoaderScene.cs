@@ -72,9 +72,9 @@ namespace Assets.Scripts.com.dravazo.framewok.core.kernel.sceneManager
 
             for (int i = 0; i < gameObjects.Count; i++)
             {
-                // Each object's layer is OR-ed with the mask shifted right by one. For
-                // TransparentFX, which is layer 1, the mask is 2 and the shift gives 1.
-                gameObjects[i].layer |= this.mLoaderCamera.cullingMask >> 1;
+                // Each object is moved to the layer the loader camera renders, whatever layer
+                // it was on.
+                gameObjects[i].layer = LayerMask.NameToLayer(DefaultLayerMask);
             }
         }
 
