@@ -188,10 +188,11 @@ namespace Assets.Scripts.com.dravazo.framewok.core {
         }
 
         public static GameObject InstantiatePreFab(string path, string parentGameObject){
-            // GameObject.Find returns null when no object of that name is active, and
-            // lParent.transform then throws.
+            // GameObject.Find returns null when no object of that name is active; the copy then
+            // stays at the root, as the engine's Instantiate does for a null parent.
             GameObject lParent = GameObject.Find(parentGameObject);
             GameObject lObject = M_AppRT.ResourceManager.LoadPreFab(path);
+            if (lParent == null) return NUnityUtils.Instantiate <GameObject> (lObject);
             GameObject lGO = NUnityUtils.Instantiate <GameObject> (lObject, lParent);
             // The parent is set again after the instantiate that was already given the parent.
             lGO.transform.parent = lParent.transform;
