@@ -10,12 +10,14 @@ using System.Threading.Tasks;
 using System.Xml;
 using Assets.Scripts.com.dravazo.framework.modules;
 using Assets.Scripts.com.dravazo.framewok.core;
+using Assets.Scripts.com.dravazo.framewok.core.kernel.resources;
 using Assets.Scripts.com.dravazo.framewok.gui_components;
 using Assets.Scripts.com.dravazo.framewok.gui_components.commands;
 using Assets.Scripts.com.dravazo.framewok.modules.google_api;
 using Assets.Scripts.com.dravazo.framewok.utils.www;
 using Assets.Scripts.com.dravazo.framewok.utils.www.data;
 using Assets.Scripts.com.dravazo.framewok.utils.www.requests;
+using Assets.Scripts.com.game.scenes.data;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -62,6 +64,11 @@ namespace Game.Tests
             GameObject prefab = WrapperReference.ResourceManager.LoadPreFab("prefabs/Popup");
             Assert.Same(prefab, WrapperReference.ResourceManager.LoadPreFab("prefabs/Popup"));
             Assert.Equal("Click", WrapperReference.ResourceManager.LoadSound("sounds/Click").name);
+            // A clip and a prefab at one path are two assets; a material node loads a material.
+            Assert.Equal("Click", WrapperReference.ResourceManager.LoadPreFab("sounds/Click").name);
+            INResourceNode material = new NSceneResourceGroup(null, NEnumScenes.Test).GetOrLoadResource<Material>("materials/Glow");
+            Assert.Equal("Glow", Assert.IsType<Material>(material.ResourceObject).name);
+            Assert.False(material.DestroyImmediatly);
             GameObject copy = WrapperReference.InstantiatePreFab("prefabs/Popup", new Vector3(1, 2, 0));
             Assert.Equal("Popup(Clone)", copy.name);
             Assert.Equal(new Vector3(1, 2, 0), copy.transform.localPosition);
@@ -131,6 +138,10 @@ namespace Game.Tests
             Assert.Equal("Hi you! red end", plain);
             NTextCommandReader.Instance.ProcessText("dosis <", out plain);
             Assert.Equal("dosis <", plain);
+            NTextCommandReader.Instance.ProcessText("dosis </", out plain);
+            Assert.Equal("dosis </", plain);
+            NTextCommandReader.Instance.ProcessText("<cm>5</cm> <color=red", out plain);
+            Assert.Equal("cm5cm color=red", plain);
 
             var field = new NTextfield("fw_text", "", "font", 48, 0.032f) { WrapTextOffset = 1f };
             field.Text = "<b>one</b> two three four five six seven";
@@ -150,6 +161,13 @@ namespace Game.Tests
             using var server = WebServiceStandIn.Server.Start(0, data, "tv-sheet", "tv-pass");
             Harness.Boot("TV_Test", Fw.TestLevel);
             var google = WrapperReference.ModuleManager.InitializeModule<NGoogleApiPackage>(EnumNModuleType.GoogleApi, server.Url);
+
+            // A second Connect while the first is validating gets the same answer, not true at once.
+            bool? first = null, second = null;
+            NGoogle_Spreadsheet wrong = google.ConnectWithSpreadsheet("tv-sheet", "visitante", "bad-pass", ok => first = ok);
+            Fw.Call(wrong, "Connect", "bad-pass", (Action<bool>)(ok => second = ok));
+            Assert.True(Harness.Until(() => first != null && second != null));
+            Assert.Equal((false, false), (first.Value, second.Value));
 
             NGoogle_Spreadsheet sheet = null;
             Assert.True(Await<bool>(done => sheet = google.ConnectWithSpreadsheet("tv-sheet", "visitante", "tv-pass", done)));
