@@ -25,6 +25,20 @@ namespace Game.Tests
             p.WriteStruct("pos", new Vector2(1, 2));
             Assert.Equal(2f, p.ReadStruct<Vector2>("pos").y);
             Assert.Equal(0, p.ReadStruct<int>("missing"));
+
+            // The service's numbers read the same on a device whose decimal separator is a comma.
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            var comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            System.Globalization.CultureInfo.CurrentCulture = comma;
+            try
+            {
+                Assert.Equal(2.5f, NCommon.GetParameters("score:2.5").Read<float>("score"));
+                Assert.Equal("2.5", NCommon.GetParameters("score:2.5").ReadAndForceCast<string>("score"));
+                Assert.Equal(2.5f, NCommon.GetParameters(true, "score:2.5").ReadAndForceCast<float>("score"));
+            }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
         }
 
         [Fact]
@@ -49,6 +63,10 @@ namespace Game.Tests
             NCommon.GetValueFromProbabilityChart(3, 10, out int option);
             Assert.InRange(option, 0, 2);
             Assert.Equal("b", NCommon.getValueFromComplexProbabilityChart(new[] { "a", "b" }, new[] { 0, 5 }));
+            var noWeight = System.Threading.Tasks.Task.Run(() => NCommon.getValueFromComplexProbabilityChart(new[] { "a", "b" }, new[] { 0, 0 }));
+            Assert.True(noWeight.Wait(5000));
+            Assert.Null(noWeight.Result);
+            Assert.Equal("ab\U0001F600", NCommon.EraseCharsInString("a-b\U0001F600", new[] { (int)'-' }));
         }
 
         [Fact]

@@ -344,7 +344,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
                 }
                 else
                 {
-                    xInstance = (T)Convert.ChangeType(instance, nestedTypeGevenType);
+                    xInstance = (T)Convert.ChangeType(instance, nestedTypeGevenType, System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
             else
@@ -367,7 +367,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
 
             for (int i = 0; i < length; ++i)
             {
-                int ascii = Char.ConvertToUtf32(baseString, i);
+                int ascii = baseString[i];
 
                 bool isAsciiChar = false;
 
@@ -761,7 +761,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
             int prorabilityCount = 0;
 
             bool cycle = true;
-            while (cycle)
+            while (cycle && _probabilities.Count > 0)
             {
                 for (int i = 0; i < _probabilities.Count; ++i)
                 {
@@ -851,7 +851,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
                         float fValue;
 
                         if (float.TryParse(parsedPropAndValue[1],
-                            System.Globalization.NumberStyles.Float, null,
+                            System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture,
                             out fValue))
                         {
                             rObject.Write(parsedPropAndValue[0], fValue);
