@@ -90,6 +90,17 @@ namespace Game.Tests
             Assert.All(lines, l => Assert.True(l.Length > 0 && (l.Length <= 5 || !l.Contains(' ')), l));
             NUnityUtils.WrapTextfield(tm, "Bienvenido doctor Pérez al quiz", 5f, out float last);
             Assert.Equal(4f, last);
+            Assert.Equal("aa bb\n", NUnityUtils.WrapTextfield(tm, "aa bb\n", 50f));
+
+            // A short overload leaves the sprite unparented; its limits lie around its position.
+            GameObject sprite = NUnityUtils.CreateSpriteRenderer("sprite", new Texture2D(1, 1, TextureFormat.ARGB32, false));
+            Assert.Null(sprite.transform.parent);
+            sprite.transform.position = new Vector3(3, 0, 0);
+            NUnityUtils.ComputeGOSpriteRendererLimits(sprite, out float left, out float right, out _, out _, out _, out _);
+            Assert.Equal((2.5f, 3.5f), (left, right));
+            // The half-extents of a full-screen orthographic camera are its top and right edges.
+            NUnityUtils.GetRealSizeOfOrthographicCamera(Camera.main, out Vector2 half, out Vector4 edges);
+            Assert.Equal(new Vector2(edges.z, edges.y), half);
         }
 
         static GameObject Child(GameObject parent, string name)

@@ -105,7 +105,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
         /// <summary>
         /// All outputs stay zero when the object has no SpriteRenderer. size and center come
         /// straight from the renderer's world bounds. The four limits are measured around the
-        /// bounds center plus the object's localPosition.
+        /// bounds center, which already holds the object's position.
         /// </summary>
         public static void ComputeGOSpriteRendererLimits(GameObject go, out float left, out float right, out float up, out float down, out Vector2 size, out Vector2 center)
         {
@@ -115,11 +115,10 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
             SpriteRenderer renderer = go.GetComponent<SpriteRenderer>();
             if (renderer != null)
             {
-                Vector3 render_local_position = renderer.gameObject.transform.localPosition;
                 Vector3 render_center = renderer.bounds.center;
                 Vector3 render_extends = renderer.bounds.extents;
                 Vector3 render_size = renderer.bounds.size;
-                Vector3 render_position = render_local_position + render_center;
+                Vector3 render_position = render_center;
 
                 size.x = render_size.x;
                 size.y = render_size.y;
@@ -332,7 +331,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
 
                 switch (c)
                 {
-                    case (char)CharASCII_JumpLine:
+                    case (char)CharASCII_JumpLine when i + 1 < len:
                         {
                             size.x = 0;
                             size.y += baseSize;
@@ -455,7 +454,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
 
                 switch (c)
                 {
-                    case (char)CharASCII_JumpLine:
+                    case (char)CharASCII_JumpLine when i + 1 < len:
                         {
                             size.x = 0;
                             size.y += baseSize;
@@ -504,8 +503,9 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
                         }
                     default:
                         {
-                            // The final character has no space after it, so the last word is
-                            // flushed here. The +1 includes that character in the slice.
+                            // The final character (a closing line break too) has no space after it,
+                            // so the last word is flushed here. The +1 includes that character in
+                            // the slice.
                             if (i + 1 == len)
                             {
                                 last_white_space_pos = pos_white_space;
@@ -591,10 +591,10 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
                 bool portrait = Screen.width > Screen.height;
 
                 // For a full-screen viewport (rect 1x1) this is half the view width and half the
-                // view height. For example, orthographicSize 5 on 1920x1080 gives x = 0.5 * 5 *
-                // 1.777 ≈ 4.44 and y = 2.5.
-                cameraInitPosition.x = orthoCamera.rect.width * initHeight / 2.0F * initWidth * aspectRadio;
-                cameraInitPosition.y = orthoCamera.rect.height * initHeight / 2.0F * initWidth;
+                // view height, as orthographicSize is already half the height. For example,
+                // orthographicSize 5 on 1920x1080 gives x = 5 * 1.777 ≈ 8.89 and y = 5.
+                cameraInitPosition.x = orthoCamera.rect.width * initHeight * initWidth * aspectRadio;
+                cameraInitPosition.y = orthoCamera.rect.height * initHeight * initWidth;
                 // Edges are packed as x = left, y = top, z = right, w = bottom. For example, size
                 // 5 at 16:9 gives (-8.89, 5, 8.89, -5).
                 renderSize.x = -initWidth * aspectRadio;
@@ -896,8 +896,8 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
         }
 
         /// <summary>
-        /// Pass string.Empty to skip parenting. When a parent name is given but no object with that
-        /// name exists, the sprite stays at the scene root. When parented, it is placed at the
+        /// Pass string.Empty or null to skip parenting. When a parent name is given but no object
+        /// with that name exists, the sprite stays at the scene root. When parented, it is placed at the
         /// parent's origin.
         /// </summary>
         public static GameObject CreateSpriteRenderer(string name, Texture2D texture, Vector2 pivot, string gameObjectName_Parent, out SpriteRenderer renderer)
@@ -908,7 +908,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
             renderer = spriteObject.AddComponent<SpriteRenderer>();
             renderer.sprite = CreateSprite(texture, pivot);
 
-            if (gameObjectName_Parent != string.Empty)
+            if (!string.IsNullOrEmpty(gameObjectName_Parent))
             {
                 GameObject go_parent = GameObject.Find(gameObjectName_Parent);
                 if (go_parent != null)
