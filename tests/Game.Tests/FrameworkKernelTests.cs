@@ -116,7 +116,8 @@ namespace Game.Tests
             Put("byte", (byte)200); Put("uint", 7u); Put("ushort", (ushort)9); Put("short", (short)-3);
             Put("bytes", new byte[] { 1, 2 }); Put("ints", new[] { 1, -2 }); Put("floats", new[] { 0.5f }); Put("doubles", new[] { 1.25, -2.5 });
             Put("chars", new[] { 'a', 'b' }); Put("bools", new[] { true, false }); Put("uints", new[] { 3u }); Put("shorts", new short[] { -1, 2 });
-            Put("ushorts", new ushort[] { 4 }); Put("strings", new[] { "a|b", "c" });
+            Put("ushorts", new ushort[] { 4 }); Put("strings", new[] { "a|b", "c" }); Put("no strings", new string[0]); Put("blank", new[] { "" });
+            Assert.Throws<NotSupportedException>(() => file.Write("long", 5L));
             var record = new FwRecord { Id = 7, Score = 1.5f, Name = "x" };
             file.WriteStruct("struct", record);
 

@@ -238,10 +238,10 @@ namespace Assets.Scripts.com.dravazo.framewok.utils {
 					string[] stringArr = NCommon.CastGenericTypeToAStrongType<string[]>(data);
 					// The first character of the stored string records the separator, so the
 					// reader knows what to split on. ["a","b"] with '|' becomes "|a|b": 4 chars, 8
-					// bytes.
+					// bytes. An empty array is stored as an empty string.
 					char theChosenSeparator = NCommon.ChooseSeparatorForString(M_STRING_SEPARATORS, stringArr);
 
-					theBuilder.Append(theChosenSeparator); //to store separator
+					if(stringArr.Length > 0) theBuilder.Append(theChosenSeparator); //to store separator
 
 					int stringArrCnt = 0;
 					int stringArrCount = stringArr.Length;
@@ -259,9 +259,11 @@ namespace Assets.Scripts.com.dravazo.framewok.utils {
 				default:
 				{
 					// Types not listed above fall back to their marshalled size. NotSupported
-					// keeps a size of 0.
+					// is refused, as GetMemoryStream has no bytes to write for it.
 					if(fType != EnumNStreamFileType.NotSupported)
 						theNode.SizeInBytes = Marshal.SizeOf(typeof(T));
+					else
+						throw new NotSupportedException("NStreamFile::Write-> " + type + " is not supported; a struct goes through WriteStruct.");
 				} break;
 			}
 
@@ -601,9 +603,9 @@ namespace Assets.Scripts.com.dravazo.framewok.utils {
 					{
 						theNode.Data = System.Text.Encoding.Unicode.GetString(bytes, 0, theNode.SizeInBytes);
 						// Drops the leading separator character and splits the rest on it,
-						// rebuilding the original array.
-						string tmpStr = ((string)theNode.Data).Substring(1);
-						theNode.OriginalData = tmpStr.Split(((string)theNode.Data)[0]);
+						// rebuilding the original array; an empty string is an empty array.
+						string tmpStr = (string)theNode.Data;
+						theNode.OriginalData = (tmpStr.Length == 0) ? new string[0] : tmpStr.Substring(1).Split(tmpStr[0]);
 					} break;
 				}
 
