@@ -17,9 +17,16 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
             return Convert.ToBase64String(data);
         }
 
+        /// <summary>
+        /// Copies the bytes to unmanaged memory, which the collector never moves; the caller frees
+        /// it with Marshal.FreeHGlobal.
+        /// </summary>
         public static IntPtr ConvertByteArrayToIntPtr(byte[] data)
         {
-            return Marshal.UnsafeAddrOfPinnedArrayElement(data, 0);
+            IntPtr pointer = Marshal.AllocHGlobal(data.Length);
+            Marshal.Copy(data, 0, pointer, data.Length);
+
+            return pointer;
         }
 
         public static byte[] ConvertIntPtrToByteArray(IntPtr pointer, int size)
@@ -58,7 +65,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
 
             IntPtr pointer = Marshal.AllocHGlobal(size);
 
-            Marshal.StructureToPtr(structObject, pointer, true);
+            Marshal.StructureToPtr(structObject, pointer, false);
 
             return pointer;
         }
@@ -68,7 +75,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
         {
             IntPtr pointer = Marshal.AllocHGlobal(sizeInBytes);
 
-            Marshal.StructureToPtr(structObject, pointer, true);
+            Marshal.StructureToPtr(structObject, pointer, false);
 
             return pointer;
         }
@@ -76,10 +83,13 @@ namespace Assets.Scripts.com.dravazo.framewok.utils
         public static T ConvertByteArrayToStruct<T>(byte[] data)
             where T : struct
         {
-            IntPtr handler = Marshal.UnsafeAddrOfPinnedArrayElement(data, 0);
+            GCHandle pinned = GCHandle.Alloc(data, GCHandleType.Pinned);
+            IntPtr handler = pinned.AddrOfPinnedObject();
             object custom = Marshal.PtrToStructure(handler, typeof(T));
+            T structObject = ConvertIntPtrToStruct<T>(handler);
 
-            return ConvertIntPtrToStruct<T>(handler);
+            pinned.Free();
+            return structObject;
         }
 
         public static IntPtr ConvertStreamToIntPtr(Stream stream)
