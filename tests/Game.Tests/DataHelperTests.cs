@@ -115,6 +115,7 @@ namespace Game.Tests
         {
             Color avg = NColorUtil.ColorAverage(new Color(1, 0, 0.5f, 1), new Color(0, 1, 0.5f, 0));
             Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 0.5f), avg);
+            Assert.Equal(new Color(0.25f, 0.5f, 0.75f, 1f), NColorUtil.ColorAverage(new Color(0, 1, 1, 1), new Color(0.5f, 0, 0.5f, 1)));
             Assert.Equal(255, NColorUtil.IntToHexadecimal(NColorUtil.IntToHexadecimal(255)));
 
             var queue = new NQueueBuffer<int>();
