@@ -25,6 +25,20 @@ namespace Game.Tests
             p.WriteStruct("pos", new Vector2(1, 2));
             Assert.Equal(2f, p.ReadStruct<Vector2>("pos").y);
             Assert.Equal(0, p.ReadStruct<int>("missing"));
+
+            // The service's numbers read the same on a device whose decimal separator is a comma.
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            var comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            System.Globalization.CultureInfo.CurrentCulture = comma;
+            try
+            {
+                Assert.Equal(2.5f, NCommon.GetParameters("score:2.5").Read<float>("score"));
+                Assert.Equal("2.5", NCommon.GetParameters("score:2.5").ReadAndForceCast<string>("score"));
+                Assert.Equal(2.5f, NCommon.GetParameters(true, "score:2.5").ReadAndForceCast<float>("score"));
+            }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
         }
 
         [Fact]
@@ -49,6 +63,10 @@ namespace Game.Tests
             NCommon.GetValueFromProbabilityChart(3, 10, out int option);
             Assert.InRange(option, 0, 2);
             Assert.Equal("b", NCommon.getValueFromComplexProbabilityChart(new[] { "a", "b" }, new[] { 0, 5 }));
+            var noWeight = System.Threading.Tasks.Task.Run(() => NCommon.getValueFromComplexProbabilityChart(new[] { "a", "b" }, new[] { 0, 0 }));
+            Assert.True(noWeight.Wait(5000));
+            Assert.Null(noWeight.Result);
+            Assert.Equal("ab\U0001F600", NCommon.EraseCharsInString("a-b\U0001F600", new[] { (int)'-' }));
         }
 
         [Fact]
@@ -72,6 +90,17 @@ namespace Game.Tests
             Assert.All(lines, l => Assert.True(l.Length > 0 && (l.Length <= 5 || !l.Contains(' ')), l));
             NUnityUtils.WrapTextfield(tm, "Bienvenido doctor Pérez al quiz", 5f, out float last);
             Assert.Equal(4f, last);
+            Assert.Equal("aa bb\n", NUnityUtils.WrapTextfield(tm, "aa bb\n", 50f));
+
+            // A short overload leaves the sprite unparented; its limits lie around its position.
+            GameObject sprite = NUnityUtils.CreateSpriteRenderer("sprite", new Texture2D(1, 1, TextureFormat.ARGB32, false));
+            Assert.Null(sprite.transform.parent);
+            sprite.transform.position = new Vector3(3, 0, 0);
+            NUnityUtils.ComputeGOSpriteRendererLimits(sprite, out float left, out float right, out _, out _, out _, out _);
+            Assert.Equal((2.5f, 3.5f), (left, right));
+            // The half-extents of a full-screen orthographic camera are its top and right edges.
+            NUnityUtils.GetRealSizeOfOrthographicCamera(Camera.main, out Vector2 half, out Vector4 edges);
+            Assert.Equal(new Vector2(edges.z, edges.y), half);
         }
 
         static GameObject Child(GameObject parent, string name)
@@ -86,6 +115,7 @@ namespace Game.Tests
         {
             Color avg = NColorUtil.ColorAverage(new Color(1, 0, 0.5f, 1), new Color(0, 1, 0.5f, 0));
             Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 0.5f), avg);
+            Assert.Equal(new Color(0.25f, 0.5f, 0.75f, 1f), NColorUtil.ColorAverage(new Color(0, 1, 1, 1), new Color(0.5f, 0, 0.5f, 1)));
             Assert.Equal(255, NColorUtil.IntToHexadecimal(NColorUtil.IntToHexadecimal(255)));
 
             var queue = new NQueueBuffer<int>();
