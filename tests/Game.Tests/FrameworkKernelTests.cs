@@ -53,10 +53,16 @@ namespace Game.Tests
             bool stringFired = false, intFired = false;
             WrapperReference.CreateCallbackTimer<string>(100, (e, arg) => stringFired = true, "s");
             WrapperReference.RemoveCallbackTimer(WrapperReference.CreateCallbackTimer<int>(100, (e, arg) => intFired = true, 1).Identifier);
+            bool charFired = false, longFired = false;
+            WrapperReference.CreateCallbackTimer<char>(100, (e, arg) => charFired = true, 'c');
+            WrapperReference.RemoveCallbackTimer((NCBTimerNode<long>)WrapperReference.CreateCallbackTimer<long>(100, (e, arg) => longFired = true, 1L));
+            var onePass = new List<NIntervalEvent>();
+            WrapperReference.CreateCallbackTimer<bool>(100, 1, (e, arg) => onePass.Add(e), true);
             Harness.Frames(20);
-            Assert.True(stringFired);
-            Assert.False(intFired);
+            Assert.True(stringFired && charFired);
+            Assert.False(intFired || longFired);
             Assert.Equal(new[] { "END_LOOP:True", "END_LOOP:True", "END_LOOP:True", "END_INTERVAL:True" }, events);
+            Assert.Equal(new[] { NIntervalEvent.END_INTERVAL }, onePass);
             WrapperReference.CreateCallbackTimer<bool>(100, (e, arg) => clearedFired = true, true);
             WrapperReference.ClearCallbackTimers();
             Harness.Frames(10);

@@ -7,7 +7,7 @@ using UnityEngine;
 namespace Assets.Scripts.com.dravazo.framework.utils.system.callbackTimer
 {
     /// <summary>
-    /// Callback timer over an NInterval: calls back on each loop end when loops &gt; 0 and once at
+    /// Callback timer over an NInterval: calls back on each loop end when loops &gt; 1 and once at
     /// the end, then stops working.
     /// </summary>
     public class NCBTimerNode<T>: INCBTimer
@@ -48,7 +48,7 @@ namespace Assets.Scripts.com.dravazo.framework.utils.system.callbackTimer
 
                 mInterval = new NInterval<bool>(timeInMS, loops, true);
                 // Loop-end events are only listened to when more than one pass is requested.
-                if (loops > 0)
+                if (loops > 1)
                 {
                     mInterval.AddEventListener(NIntervalEvent.END_LOOP, OnEndInterval);
                 }
@@ -71,7 +71,7 @@ namespace Assets.Scripts.com.dravazo.framework.utils.system.callbackTimer
                 mOnEventCallback_Parameter = onEventCallback;
 
                 mInterval = new NInterval<bool>(timeInMS, loops, true);
-                if (loops > 0)
+                if (loops > 1)
                 {
                     mInterval.AddEventListener(NIntervalEvent.END_LOOP, OnEndInterval);
                 }

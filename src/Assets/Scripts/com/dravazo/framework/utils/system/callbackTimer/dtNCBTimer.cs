@@ -46,8 +46,10 @@ namespace Assets.Scripts.com.dravazo.framework.utils.system.callbackTimer
             }
         }
 
+        // The end handler runs on a boxed copy of this struct, so the end is read from the shared
+        // interval, which stops running when it ends.
         public bool IsWorking
-        { get { return mWorking; } }
+        { get { return mWorking && mInterval.IsRunning; } }
         public int Identifier
         { get { return mIdentifier; } internal set { mIdentifier = value; } }
 
@@ -62,7 +64,7 @@ namespace Assets.Scripts.com.dravazo.framework.utils.system.callbackTimer
                 mParameters = parameters;
                 mInterval = new NInterval<Action<NIntervalEvent, T>>(timeInMS, loops, Action_OnEndInterval);
                 // Loop-end events are only listened to when more than one pass is requested.
-                if (loops > 0)
+                if (loops > 1)
                 {
                     mInterval.AddEventListener(NIntervalEvent.END_LOOP, this.OnEndInterval);
                     
