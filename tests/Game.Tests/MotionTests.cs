@@ -68,6 +68,23 @@ namespace Game.Tests
             Harness.Frames(12, 0.1f);
             spine.SetFrameInAnimation(21);
             Assert.Equal(0.7f, spine.CurrentAnimation.Time, 3);
+            // A new animation, or one set again after its track was cleared, counts its frames from its first pass.
+            spine.GotoAnimation("run", true);
+            for (int i = 0; i < 10; i++) { Harness.Frames(1, 0.25f); spine.Update(0.25f); }
+            Assert.Equal(15, spine.CurrentFrame);
+            spine.GotoAnimation("walk", true);
+            Harness.Frames(2, 0.25f);
+            spine.Update(0.25f);
+            Assert.Equal(15, spine.CurrentFrame);
+            for (int i = 0; i < 8; i++) { Harness.Frames(1, 0.25f); spine.Update(0.25f); }
+            spine.GotoAnimation("jump", false, 15);
+            spine.Update(0);
+            Assert.Equal(15, spine.CurrentFrame);
+            spine.GotoAnimation("jump", false);
+            for (int i = 0; i < 6; i++) { Harness.Frames(1, 0.25f); spine.Update(0.25f); }
+            spine.SetFrameInAnimation(15);
+            spine.Update(0);
+            Assert.Equal(15, spine.CurrentFrame);
 
             spine.IsFlippedX = true;
             spine.ScaleX = 2;

@@ -178,6 +178,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils.spine
         {
             mCurrentAnimation = mSkeletonAnimation.state.SetAnimation(0, animationName, loop);
             mCurrentAnimation.TimeScale = 1;
+            mLoopCount_Main = 1;
         }
         /// <summary>
         /// Sets the animation paused (TimeScale 0) at the given frame, for frame-by-frame posing.
@@ -186,13 +187,14 @@ namespace Assets.Scripts.com.dravazo.framewok.utils.spine
         {
             mCurrentAnimation = mSkeletonAnimation.state.SetAnimation(0, animationName, loop);
             mCurrentAnimation.TimeScale = 0;
+            mLoopCount_Main = 1;
 
             float totalFrames = DefaultFrameRate * mCurrentAnimation.EndTime;
             mCurrentAnimation.Time = (mCurrentAnimation.EndTime * currentFrame) / totalFrames;
         }
         /// <summary>
         /// Seeks without touching the pass counter; if the track was cleared, the animation is set
-        /// again and kept paused.
+        /// again, kept paused and counted from its first pass.
         /// </summary>
         public void SetFrameInAnimation(int currentFrame)
         {
@@ -204,6 +206,7 @@ namespace Assets.Scripts.com.dravazo.framewok.utils.spine
                 {
                     mCurrentAnimation = mSkeletonAnimation.state.SetAnimation(0, mCurrentAnimation.Animation, mCurrentAnimation.Loop);
                     mCurrentAnimation.TimeScale = 0;
+                    mLoopCount_Main = 1;
                 }
                 mCurrentAnimation.Time = (mCurrentAnimation.EndTime * currentFrame) / totalFrames;
             }
