@@ -1,6 +1,8 @@
 using System.Linq;
+using Scripts.com.game.rentevel.persistence;
 using Scripts.com.game.trivia_engine.configuration;
 using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 namespace Game.Tests
@@ -16,6 +18,7 @@ namespace Game.Tests
                 s.Play();
                 s.Answer();
                 s.WaitForEnd();
+                Assert.True(Game2Scene.Logged("NCommon::SendEmailToGmail> "));
                 Assert.Equal("1", Game2Scene.Text("GO_Text_Level_Title"));
                 string score = Game2Scene.Text("GO_Text_Score_Value");
                 s.Step(35);
@@ -68,6 +71,13 @@ namespace Game.Tests
                 s.Answer();
                 s.Answer();
                 s.WaitForEnd();
+                Transform ranking = GameObject.Find("GO_Ranking").transform;
+                Assert.False(ranking.GetChild(1).gameObject.activeSelf);
+                // The second ranking has five doctors.
+                NPersistence_General general = NPersistence_Manager.Instance.General;
+                general.Doctors = general.Doctors.Concat(Enumerable.Range(1, 4).Select(i => new dtTV_UserData { Name = "N" + i, LastName = "L" + i, UserName = "dr" + i })).ToArray();
+                general.UserGameData = general.UserGameData.Concat(Enumerable.Range(1, 4).Select(i => new dtTV_UserGameData { UserName = "dr" + i, TotalScore = i })).ToArray();
+                NPersistence_Manager.Instance.General = general;
 
                 s.Click(GameObject.Find("spScore_Button_Retry"));
                 s.Answer();
@@ -76,6 +86,18 @@ namespace Game.Tests
                 s.Answer();
                 s.WaitForEnd();
                 Assert.True(int.Parse(Game2Scene.Text("GO_Text_Score_Value")) > 390);
+                // Rows hidden by the first ranking show again, and a drag far left stops at the fifth row (8.04 - 5 x 2.68).
+                Assert.True(Enumerable.Range(0, 5).All(i => ranking.GetChild(i).gameObject.activeSelf));
+                Player.MousePosition = new Vector3(900f, 100f, 0f);
+                Player.SetMouseButton(0, true);
+                s.Step(2);
+                Player.MousePosition = new Vector3(880f, 100f, 0f);
+                s.Step(2);
+                Player.MousePosition = new Vector3(100f, 100f, 0f);
+                s.Step(2);
+                Player.SetMouseButton(0, false);
+                s.Step(2);
+                Assert.Equal(-5.36f, ranking.localPosition.x, 3);
                 Assert.Equal("", Game2Scene.Exceptions());
             }
         }

@@ -174,6 +174,8 @@ namespace Scripts.com.game.rentevel
             }
             else
             {
+                // A row hidden by an earlier, shorter ranking shows again.
+                go_ranking_component.SetActive(true);
                 // The position is the array index plus one, so the server's order is the ranking
                 // order.
                 go_ranking_component.GetComponent<TextMesh>().text = (user_ranking_index + 1).ToString() + "º";
@@ -425,6 +427,10 @@ namespace Scripts.com.game.rentevel
 
         private void UpdateRanking_Partial(int currentUser_index, dtTV_DBUserScore[] scores)
         {
+            // Each ranking counts its rows from the starting limit again, as Init_Partial sets it.
+            this.rankingContentLimitX = 8.04f;
+            this.canScroll = false;
+
             // Index 0 means the signed-in user leads the ranking.
             if (currentUser_index == 0)
             {
