@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Assets.Scripts.com.dravazo.framewok.components.animation;
 using Assets.Scripts.com.dravazo.framewok.utils;
@@ -75,6 +76,38 @@ namespace Game.Tests
             rows = Get("GOP_Metamap/Ranking/RankingPopUp/Content").transform;
             Assert.Equal(new[] { "1 Dr. Luis Perez", "2 Dr. Juan Ruiz" }, Enumerable.Range(0, rows.childCount).Select(i => NUnityUtils.GetChildFromParent(rows.GetChild(i).gameObject, "Rank").GetComponent<TextMesh>().text + " " + rows.GetChild(i).gameObject.name));
             Assert.Equal("1", Text("GOP_Metamap/Ranking/RankingPopUp/Yo/Rank"));
+
+            // 17 ranked doctors: the hidden ranking stays put under a drag on the map, and scrolls once its popup is open.
+            Start(NEnumScenes.TV_Metamap, FromLogin(), data =>
+            {
+                TV_StaticSettings.ConnectionStatus = EnumTV_ConnectionStatus.Persistence;
+                NPersistence_General general = NPersistence_Manager.Instance.General;
+                general.Doctors = Enumerable.Range(0, 17).Select(i => new dtTV_UserData { Name = "N" + i, LastName = "L" + i, UserName = "dr" + i }).ToArray();
+                general.UserGameData = Enumerable.Range(0, 17).Select(i => new dtTV_UserGameData { UserName = "dr" + i, TotalScore = 100 - i }).ToArray();
+                NPersistence_Manager.Instance.General = general;
+            });
+            Transform content = Get("GOP_Metamap/Ranking/RankingPopUp/Content").transform;
+            Assert.Equal(17, content.childCount);
+            Drag();
+            Assert.Equal(0f, content.localPosition.y);
+            Tap("GOP_Metamap/GOP_DoctorInfo/Puesto");
+            EndAnimation("GOP_Metamap");
+            Drag();
+            Assert.True(content.localPosition.y > 0f);
+        }
+
+        /// <summary>Presses, moves the mouse 100 units up and releases it.</summary>
+        static void Drag()
+        {
+            Player.MousePosition = new Vector3(512f, 300f, 0f);
+            Player.SetMouseButton(0, true);
+            Harness.Frames(2);
+            Player.MousePosition = new Vector3(512f, 320f, 0f);
+            Harness.Frames(2);
+            Player.MousePosition = new Vector3(512f, 400f, 0f);
+            Harness.Frames(2);
+            Player.SetMouseButton(0, false);
+            Harness.Frames(2);
         }
 
         [Fact]
@@ -115,6 +148,15 @@ namespace Game.Tests
             EndAnimation("GOP_Metamap");
             Assert.True(Harness.Until(() => Rows(sheets, "notificaciones")[3].EndsWith(",true")));
             Assert.EndsWith(",false", Rows(sheets, "notificaciones")[1]);
+
+            // Closed again, the count polls 0; one new notification then shows the badge and reloads the list.
+            Tap(new GameObject("NotificationPopUpBg"));
+            EndAnimation("GOP_Metamap");
+            Harness.Until(() => false, 200);
+            Idle();
+            File.AppendAllText(Path.Combine(sheets, "notificaciones.csv"), "5,2,Otro aviso,1,false\n");
+            Assert.True(Harness.Until(() => rows.childCount == 2));
+            Assert.True(Active("NewNotificationsCount"));
         }
 
         [Fact]

@@ -109,6 +109,7 @@ namespace Assets.Scripts.com.game.scenes {
 		private GameObject mRankingRowFormat;
 		private GameObject mRankingCamera;
 		private float rankingContentLimitY;
+		private bool canScrollRanking;
 		
 		#endregion
 		
@@ -997,7 +998,9 @@ namespace Assets.Scripts.com.game.scenes {
 		
 		private void CheckForNewNotifications(bool arg1, dtTV_DBNotSeenNotif[] arg2) {
 			// Only the first record of the reply is read. A count of 0 leaves the badge and the
-			// list unchanged.
+			// list unchanged, and forgets the stored count, so the next new ones show.
+			if (arg1 && arg2[0].UnwatchedNotifications == 0)
+				notSeenNotifications = 0;
 			if (arg1 && arg2[0].UnwatchedNotifications != 0) {//has unwatched notifications
 				// If the unseen count has not changed, the badge only pulses. A different count
 				// updates the badge and reloads the whole list from the server.
@@ -1148,7 +1151,7 @@ namespace Assets.Scripts.com.game.scenes {
 			// scroll limit, so 20 rows allow 5 × 0.4 = 2.0 of scroll.
 			if(RankingsLocalPositions.Count > 15) {
 				rankingContentLimitY += 0.4f;
-				canScroll = true;
+				canScrollRanking = true;
 			}
 		}
 		
@@ -1221,9 +1224,9 @@ namespace Assets.Scripts.com.game.scenes {
 		}
 		
 		private void RankingUpdate_Partial() {
-			// canScroll is shared with the notification list, and this path does not check which
-			// popup is open.
-			if(canScroll == false) return;
+			// The ranking has its own flag and scrolls only while the ranking popup is the current
+			// popup.
+			if(canScrollRanking == false || mCurrentPopUp != NEnum_PopUps.ScorePoints) return;
 			
 			scrollMovement(mRankingPopUpContent);
 			rankingContentLimits(rankingContentLimitY);
