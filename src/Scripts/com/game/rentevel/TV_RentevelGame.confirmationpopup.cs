@@ -288,11 +288,12 @@ namespace Scripts.com.game.rentevel
                 {
                     this.mConfirmation_InteractionText = false;
 
-                    // A closed keyboard with no text turns into the placeholder. The field then
-                    // shows one '*' per character, for example "1234" shows as "****".
+                    // A closed keyboard with no text turns into the placeholder, which the field
+                    // shows as it is. A typed code shows one '*' per character, for example "1234"
+                    // shows as "****".
                     this.mConfirmation_AccessCode = this.mConfirmation_AccessCode == string.Empty ? "Codigo" : this.mConfirmation_AccessCode;
 
-                    if (this.mConfirmation_AccessCode == string.Empty)
+                    if (this.mConfirmation_AccessCode == "Codigo")
                     {
                         this.mTM_AccessCode.text = this.mConfirmation_AccessCode;
                     }

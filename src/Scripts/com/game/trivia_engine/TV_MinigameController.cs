@@ -261,6 +261,14 @@ namespace Scripts.com.game.trivia_engine
 
 		public void Free()
 		{
+			if( mCurrentGame != null ) {
+				mCurrentGame.Free();
+			}
+			this.mCurrentGame = null;
+			if( this.mIWaitTimer != null ) {
+				this.mIWaitTimer.Free();
+			}
+			this.mIWaitTimer = null;
 		}
 	}
 }

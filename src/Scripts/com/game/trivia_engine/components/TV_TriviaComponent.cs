@@ -111,6 +111,8 @@ namespace Scripts.com.game.trivia_engine.components
 		/// </summary>
 		public void TransitionToLevelSelect()
 		{			
+			// Leaving ends an entry fade still running, so only this fade drives the counter.
+			mTransitionFromLevelSelect = false;
 			mTransitionToLevelSelect = true;
 			mTransition_TimeAccum = 0.0f;
 
@@ -198,8 +200,6 @@ namespace Scripts.com.game.trivia_engine.components
 				}
 			}
 
-            // If both fades are on, they share one counter and each adds a frame's time, so both
-            // end early.
             if (mTransitionToLevelSelect)
             {
 				mTransition_TimeAccum += Time.deltaTime;
