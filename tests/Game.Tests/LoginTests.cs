@@ -106,6 +106,13 @@ namespace Game.Tests
             Type("gomez123");
             Assert.True(Reached("TV_Metamap"));
             Assert.Equal((3, "Rosa", "drgomez"), (TV_StaticSettings.UserData.IdDoctor, TV_StaticSettings.UserData.Name, TV_StaticSettings.UserName_SignedIn));
+            // No saved progress yet: the sign-in keeps an empty record, which a level played now is saved into.
+            var played = dtTV_DBSpectrum.Create(EnumTV_Spectrum.Sensibio);
+            played.AddOrUpdateLevel(5, 1, 20f, 300, EnumTV_GameLevel.One, EnumTV_LevelStars.OneStar);
+            bool saved = false;
+            TV_Database.Instance.DB_SaveGameData("usuario", "drgomez", "gama_1_data", 300, TV_DatabaseGameData.GetHexDataFromSpectrumData(played), ok => saved = ok);
+            Assert.True(saved);
+            Assert.Equal(300, NPersistence_Manager.Instance.General.UserGameData.Single(u => u.UserName == "drgomez").TotalScore);
         }
 
         [Fact]

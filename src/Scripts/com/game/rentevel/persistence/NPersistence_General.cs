@@ -357,10 +357,8 @@ namespace Scripts.com.game.rentevel.persistence
                 pair.TotalScore = 0;
                 emptyParameters.Write<dtTV_UserGameData>("user_game_data", pair);
 
-                // When the user is not found, this still reports success but passes null
-                // parameters. The emptyParameters object built above is not passed on, so callers
-                // must handle null data even on success.
-                onGetDataCallback.Invoke(true, null);
+                // A user with no stored game data yet gets this empty record.
+                onGetDataCallback.Invoke(true, emptyParameters);
             }
         }
 
