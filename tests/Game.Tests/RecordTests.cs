@@ -1,8 +1,11 @@
 using System.Linq;
+using System.Reflection;
+using Assets.Scripts.com.dravazo.framewok.modules.google_api;
 using Assets.Scripts.com.dravazo.framewok.utils;
 using Scripts.com.game.rentevel.data;
 using Scripts.com.game.rentevel.database;
 using Scripts.com.game.rentevel.database.game_data;
+using Scripts.com.game.rentevel.database.request;
 using Scripts.com.game.rentevel.persistence;
 using Scripts.com.game.trivia_engine.configuration;
 using Xunit;
@@ -30,6 +33,17 @@ namespace Game.Tests
                 Assert.Equal(score.ToString(), user[1]);
                 Assert.Equal(score, FromHex(user[2]).GetLevelGameData(EnumTV_GameLevel.One).Score);
                 Assert.Equal(new[] { "2", "1", "1", score.ToString(), "3" }, s.Sheet("historial").Last().Take(5));
+
+                // With the service stopped, a save (and the batch save) still answers: false.
+                s.StopService();
+                bool? saved = null, batch = null;
+                TV_Database.Instance.DB_SaveGameData("usuario", "drperez", "gama_1_data", score, "", ok => saved = ok);
+                BindingFlags field = BindingFlags.NonPublic | BindingFlags.Instance;
+                var api = (NGoogleApiPackage)typeof(TV_Database).GetField("mGoogleApi", field).GetValue(TV_Database.Instance);
+                var sheet = (NGoogle_Spreadsheet)typeof(TV_Database).GetField("mSpreadsheet", field).GetValue(TV_Database.Instance);
+                api.WebRequestSystem.CustomRequestToBD(new TV_WR_SaveBatchGameData(sheet, "usuario", "drperez", score, "", "", "", "", "", "", "", "", "", "", "", "", ok => batch = ok));
+                Assert.True(s.Until(() => saved != null && batch != null, true));
+                Assert.Equal((false, false), (saved.Value, batch.Value));
             }
         }
 

@@ -48,8 +48,8 @@ namespace Scripts.com.game.rentevel.database.request
         private void OnResponseCallback(bool isSuccessful, string wwwResponseText)
         {
             bool value;
-            // The callback fires only when the response text parses as "true" or "false". Any
-            // other text is just logged, and the caller is never notified.
+            // The callback gets the response text as "true" or "false". Any other text, such as
+            // a failed request's error, is logged and the callback gets false.
             bool woking = bool.TryParse(wwwResponseText, out value);
             if (woking)
             {
@@ -59,6 +59,8 @@ namespace Scripts.com.game.rentevel.database.request
             else
             {
                 WrapperReference.LogError(wwwResponseText);
+                if (mResponse != null)
+                    mResponse(false);
             }
                 
         }

@@ -28,7 +28,7 @@ namespace Scripts.com.game.rentevel.database.request
         {
             bool value;
             // As with the batch save, a response that is not a boolean is logged and the callback
-            // is never invoked.
+            // gets false.
             bool woking = bool.TryParse(wwwResponseText, out value);
             if (woking)
             {
@@ -38,6 +38,8 @@ namespace Scripts.com.game.rentevel.database.request
             else
             {
                 WrapperReference.LogError(this.ToString() + "::OnResponseCallback> " + wwwResponseText);
+                if (mResponse != null)
+                    mResponse(false);
             }
                 
         }
