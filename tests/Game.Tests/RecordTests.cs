@@ -86,8 +86,21 @@ namespace Game.Tests
                 general.UserGameData = new[] { new dtTV_UserGameData { UserName = "drperez", TotalScore = 30, Spectrum_1 = local } };
                 NPersistence_Manager.Instance.General = general;
 
-                NPersistence_Manager.Instance.UpdateFromDatabaseInChunks(null);
+                // Asked before the database exists, the run starts once it does; its end is
+                // reported after every reply: 40 groups, doctors, visitors, configuration, the user.
+                FieldInfo instance = typeof(TV_Database).GetField("M_Instance", BindingFlags.NonPublic | BindingFlags.Static);
+                TV_Database database = TV_Database.Instance;
+                instance.SetValue(null, null);
+                string finished = null;
+                NPersistence_Manager.Instance.UpdateFromDatabaseInChunks(() =>
+                {
+                    NPersistence_General g = NPersistence_Manager.Instance.General;
+                    finished = string.Join(",", g.SpectrumQuestions.Sum(q => q.QuestionGroups.Count), g.Doctors.Length, g.Spectator.Length, g.InitialConfiguration.QuestionsByLevel, g.UserGameData[0].TotalScore);
+                });
+                instance.SetValue(null, database);
                 Assert.True(s.Until(() => s.Sheet("usuario").First(r => r[0] == "drperez")[1] == "70", true));
+                Assert.True(s.Until(() => finished != null, true));
+                Assert.Equal("40,4,1,6,70", finished);
 
                 dtTV_DBSpectrum merged = FromHex(s.Sheet("usuario").First(r => r[0] == "drperez")[2]);
                 Assert.Equal(50, merged.GetLevelGameData(EnumTV_GameLevel.One).Score);

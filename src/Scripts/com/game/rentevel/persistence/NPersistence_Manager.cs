@@ -31,9 +31,15 @@ namespace Scripts.com.game.rentevel.persistence
 		private Action mCallbackDatabaseUpdateFinished;
 		private Action mCallbackDatabaseUpdateInChunksFinished;
 		/// <summary>
-		/// Number of completed chunks that triggers the finish callback.
+		/// Number of chunks every run asks for: 40 question groups, the doctors, the visitors and
+		/// the configuration.
 		/// </summary>
-		private const int M_CHUNKS_COUNT = 39;
+		private const int M_CHUNKS_COUNT = 43;
+		/// <summary>
+		/// Completed chunks that trigger the finish callback: M_CHUNKS_COUNT plus one per stored
+		/// user whose data the run asks for.
+		/// </summary>
+		private int mChunksToProcess;
 		/// <summary>
 		/// Reset to zero at the start of each run and incremented by every successful chunk
 		/// callback.
@@ -120,6 +126,7 @@ namespace Scripts.com.game.rentevel.persistence
 				// The counter is reset here, so starting a second run before the first ends mixes
 				// both runs' chunks in one count.
 				mChunksProcessCounter = 0;
+				mChunksToProcess = M_CHUNKS_COUNT + (mGeneral.UserGameData != null ? mGeneral.UserGameData.Length : 0);
 				mCallbackDatabaseUpdateInChunksFinished = callback_finished;
 
 				// One sheet per gama, named "gama_1" to "gama_8", each asked for difficulty groups
@@ -136,7 +143,7 @@ namespace Scripts.com.game.rentevel.persistence
 							mChunksProcessCounter++;
 							// ">=" rather than "==" so later chunks past the limit still pass;
 							// clearing the callback below makes it fire at most once per run.
-							if (mChunksProcessCounter >= M_CHUNKS_COUNT)
+							if (mChunksProcessCounter >= mChunksToProcess)
 							{
 								if (mCallbackDatabaseUpdateInChunksFinished != null)
 								{
@@ -155,7 +162,7 @@ namespace Scripts.com.game.rentevel.persistence
 						{
 							Internal_UpdateQuestionGroup(qg);
 							mChunksProcessCounter++;
-							if (mChunksProcessCounter >= M_CHUNKS_COUNT)
+							if (mChunksProcessCounter >= mChunksToProcess)
 							{
 								if (mCallbackDatabaseUpdateInChunksFinished != null)
 								{
@@ -172,7 +179,7 @@ namespace Scripts.com.game.rentevel.persistence
 						{
 							Internal_UpdateQuestionGroup(qg);
 							mChunksProcessCounter++;
-							if (mChunksProcessCounter >= M_CHUNKS_COUNT)
+							if (mChunksProcessCounter >= mChunksToProcess)
 							{
 								if (mCallbackDatabaseUpdateInChunksFinished != null)
 								{
@@ -189,7 +196,7 @@ namespace Scripts.com.game.rentevel.persistence
 						{
 							Internal_UpdateQuestionGroup(qg);
 							mChunksProcessCounter++;
-							if (mChunksProcessCounter >= M_CHUNKS_COUNT)
+							if (mChunksProcessCounter >= mChunksToProcess)
 							{
 								if (mCallbackDatabaseUpdateInChunksFinished != null)
 								{
@@ -206,7 +213,7 @@ namespace Scripts.com.game.rentevel.persistence
 						{
 							Internal_UpdateQuestionGroup(qg);
 							mChunksProcessCounter++;
-							if (mChunksProcessCounter >= M_CHUNKS_COUNT)
+							if (mChunksProcessCounter >= mChunksToProcess)
 							{
 								if (mCallbackDatabaseUpdateInChunksFinished != null)
 								{
@@ -236,7 +243,7 @@ namespace Scripts.com.game.rentevel.persistence
 						  mGeneral.Doctors = resultData.Read<dtTV_UserData[]>("doctors");
 
 						  mChunksProcessCounter++;
-						  if (mChunksProcessCounter >= M_CHUNKS_COUNT)
+						  if (mChunksProcessCounter >= mChunksToProcess)
 						  {
 							  if (mCallbackDatabaseUpdateInChunksFinished != null)
 							  {
@@ -265,7 +272,7 @@ namespace Scripts.com.game.rentevel.persistence
 						mGeneral.Spectator = resultData.Read<dtTV_SpectatorData[]>("spectators");
 
 						mChunksProcessCounter++;
-						if (mChunksProcessCounter >= M_CHUNKS_COUNT)
+						if (mChunksProcessCounter >= mChunksToProcess)
 						{
 							if (mCallbackDatabaseUpdateInChunksFinished != null)
 							{
@@ -289,7 +296,7 @@ namespace Scripts.com.game.rentevel.persistence
 						mGeneral.InitialConfiguration = resultData.Read<dtTV_InitialConfiguration>("init_config");
 
 						mChunksProcessCounter++;
-						if (mChunksProcessCounter >= M_CHUNKS_COUNT)
+						if (mChunksProcessCounter >= mChunksToProcess)
 						{
 							if (mCallbackDatabaseUpdateInChunksFinished != null)
 							{
@@ -423,7 +430,7 @@ namespace Scripts.com.game.rentevel.persistence
 							// Counted for every reply, success or not, unlike the other request
 							// types.
 							mChunksProcessCounter++;
-							if (mChunksProcessCounter >= M_CHUNKS_COUNT)
+							if (mChunksProcessCounter >= mChunksToProcess)
 							{
 								if (mCallbackDatabaseUpdateInChunksFinished != null)
 								{
@@ -448,7 +455,7 @@ namespace Scripts.com.game.rentevel.persistence
 				WrapperReference.LogWarning("NPersistence_Manager::UpdateFromDatabaseInChunks> Can't update because Database is not instanced.");
 				WrapperReference.CreateCallbackTimer(2500, () =>
 				{
-					UpdateFromDatabaseInChunks(mCallbackDatabaseUpdateInChunksFinished);
+					UpdateFromDatabaseInChunks(callback_finished);
 				});
 			}
 		}
