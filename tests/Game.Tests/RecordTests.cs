@@ -29,6 +29,9 @@ namespace Game.Tests
 
                 int score = int.Parse(Game2Scene.Text("GO_Text_Score_Value"));
                 Assert.Equal(score, TV_Database.Instance.GameData.GetSpectrumGameData(EnumTV_Spectrum.Sensibio).GetLevelGameData(EnumTV_GameLevel.One).Score);
+                // Stamped with the time it was played, so a later play orders after it.
+                int stamp = TV_Database.Instance.GameData.GetSpectrumGameData(EnumTV_Spectrum.Sensibio).GetLevelGameData(EnumTV_GameLevel.One).ProcessedDate;
+                Assert.InRange(new System.DateTime(2000, 1, 1).AddSeconds(stamp), System.DateTime.Now.AddMinutes(-5), System.DateTime.Now);
                 string[] user = s.Sheet("usuario").First(r => r[0] == "drperez");
                 Assert.Equal(score.ToString(), user[1]);
                 Assert.Equal(score, FromHex(user[2]).GetLevelGameData(EnumTV_GameLevel.One).Score);

@@ -44,7 +44,8 @@ namespace Scripts.com.game.rentevel.database.game_data
             string date_string = dateSA[0] + dateSA[1] + dateSA[2];
             string time_string = timeSA[0] + timeSA[1] + timeSA[2];
 
-            dbLevel.ProcessedDate = int.Parse((date_string)) / 2 + int.Parse(time_string) / 2;
+            // Seconds since 2000-01-01, so a later play always gets a larger value.
+            dbLevel.ProcessedDate = (int)(DateTime.ParseExact(date_string + time_string, "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture) - new DateTime(2000, 1, 1)).TotalSeconds;
             int level_index = -1;
             if (!ExistsLevel(game_level, out level_index))
             {
