@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using Assets.Scripts.com.dravazo.framewok.modules.google_api;
@@ -36,6 +37,22 @@ namespace Game.Tests
                 Assert.Equal(score.ToString(), user[1]);
                 Assert.Equal(score, FromHex(user[2]).GetLevelGameData(EnumTV_GameLevel.One).Score);
                 Assert.Equal(new[] { "2", "1", "1", score.ToString(), "3" }, s.Sheet("historial").Last().Take(5));
+
+                // Under a culture that writes decimals with a comma, the level lists stay one value per level.
+                TV_DatabaseGameData data = new TV_DatabaseGameData(TV_Database.Instance);
+                data.AddOrUpdateLevel(EnumTV_Spectrum.Sensibio, 5, 1, 12.5f, 300, EnumTV_GameLevel.One, EnumTV_LevelStars.OneStar);
+                data.AddOrUpdateLevel(EnumTV_Spectrum.Sensibio, 4, 2, 20.25f, 200, EnumTV_GameLevel.Two, EnumTV_LevelStars.None);
+                CultureInfo culture = (CultureInfo)CultureInfo.InvariantCulture.Clone(), before = CultureInfo.CurrentCulture;
+                culture.NumberFormat.NumberDecimalSeparator = ",";
+                string times, staticTimes;
+                CultureInfo.CurrentCulture = culture;
+                try
+                {
+                    data.GetDataStreamInString_AWS(EnumTV_Spectrum.Sensibio, out _, out _, out _, out _, out _, out _, out times, out _, out _);
+                    TV_DatabaseGameData.GetDataStreamInString_AWS(data.GetSpectrumGameData(EnumTV_Spectrum.Sensibio), out _, out _, out _, out _, out _, out _, out staticTimes, out _, out _);
+                }
+                finally { CultureInfo.CurrentCulture = before; }
+                Assert.Equal(("12.5,20.25", "12.5,20.25"), (times, staticTimes));
 
                 // With the service stopped, a save (and the batch save) still answers: false.
                 s.StopService();

@@ -558,7 +558,7 @@ namespace Scripts.com.game.rentevel.persistence
 					correctAnswers += level.GoodAnswers + ",";
 					// totalAnswers is filled from BadAnswers.
 					totalAnswers += level.BadAnswers + ",";
-					bestTime += level.TimePlayed + ",";
+					bestTime += level.TimePlayed.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
 					stars += ((byte)level.LevelStars) + ",";
 					latestDate += level.ProcessedDate + ",";
 				}

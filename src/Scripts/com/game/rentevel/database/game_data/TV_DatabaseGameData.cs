@@ -234,7 +234,7 @@ namespace Scripts.com.game.rentevel.database.game_data
                         score               += db_level.Score + ",";
                         goodAnwsers         += db_level.GoodAnswers + ",";
                         badAnswers          += db_level.BadAnswers + ",";
-                        timePlayed          += db_level.TimePlayed + ",";
+                        timePlayed          += db_level.TimePlayed.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
                         levelStarsType      += (byte)db_level.LevelStars + ",";
                         processedDate       += db_level.ProcessedDate + ",";
                     }
@@ -306,7 +306,7 @@ namespace Scripts.com.game.rentevel.database.game_data
                     score           += db_level.Score + ",";
                     goodAnwsers     += db_level.GoodAnswers + ",";
                     badAnswers      += db_level.BadAnswers + ",";
-                    timePlayed      += db_level.TimePlayed + ",";
+                    timePlayed      += db_level.TimePlayed.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
                     levelStarsType  += (byte)db_level.LevelStars + ",";
                     processedDate   += db_level.ProcessedDate + ",";
                 }
