@@ -1,3 +1,4 @@
+using System.Linq;
 using Scripts.com.game.rentevel.data;
 using Scripts.com.game.trivia_engine.configuration;
 using Xunit;
@@ -49,6 +50,12 @@ namespace Game.Tests
                 Assert.Equal(count, s.Group.Count);
                 Assert.All(s.Group.Questions, q => Assert.StartsWith(start, q.Question));
                 Assert.Equal("", Game2Scene.Exceptions());
+                if (offline)
+                {
+                    // The cleanser used before the treatment is marked right, not a frequency.
+                    dtTV_Question cleanser = dtTV_QuestionGroup.CreateForOfflineMode(spectrum, "", 1).Questions.Single(q => q.Question.Contains("limpiar"));
+                    Assert.Equal("Sensibio H2O", cleanser.Answers[cleanser.CorrectIndex]);
+                }
             }
         }
     }

@@ -348,7 +348,7 @@ namespace Scripts.com.game.trivia_engine.configuration
                 "" , 
                 new string[]{
                     "Atoderm Intensive gel mouusant", 
-                    "1 a 2 veces a la semana", 
+                    "Sensibio H2O", 
                     "Sebium H2O"      
                 },1,6,1, EnumTV_QuestionType.Normal);
 
