@@ -1,8 +1,12 @@
+using System.Globalization;
 using System.Linq;
+using System.Reflection;
+using Assets.Scripts.com.dravazo.framewok.modules.google_api;
 using Assets.Scripts.com.dravazo.framewok.utils;
 using Scripts.com.game.rentevel.data;
 using Scripts.com.game.rentevel.database;
 using Scripts.com.game.rentevel.database.game_data;
+using Scripts.com.game.rentevel.database.request;
 using Scripts.com.game.rentevel.persistence;
 using Scripts.com.game.trivia_engine.configuration;
 using Xunit;
@@ -26,10 +30,40 @@ namespace Game.Tests
 
                 int score = int.Parse(Game2Scene.Text("GO_Text_Score_Value"));
                 Assert.Equal(score, TV_Database.Instance.GameData.GetSpectrumGameData(EnumTV_Spectrum.Sensibio).GetLevelGameData(EnumTV_GameLevel.One).Score);
+                // Stamped with the time it was played, so a later play orders after it.
+                int stamp = TV_Database.Instance.GameData.GetSpectrumGameData(EnumTV_Spectrum.Sensibio).GetLevelGameData(EnumTV_GameLevel.One).ProcessedDate;
+                Assert.InRange(new System.DateTime(2000, 1, 1).AddSeconds(stamp), System.DateTime.Now.AddMinutes(-5), System.DateTime.Now);
                 string[] user = s.Sheet("usuario").First(r => r[0] == "drperez");
                 Assert.Equal(score.ToString(), user[1]);
                 Assert.Equal(score, FromHex(user[2]).GetLevelGameData(EnumTV_GameLevel.One).Score);
                 Assert.Equal(new[] { "2", "1", "1", score.ToString(), "3" }, s.Sheet("historial").Last().Take(5));
+
+                // Under a culture that writes decimals with a comma, the level lists stay one value per level.
+                TV_DatabaseGameData data = new TV_DatabaseGameData(TV_Database.Instance);
+                data.AddOrUpdateLevel(EnumTV_Spectrum.Sensibio, 5, 1, 12.5f, 300, EnumTV_GameLevel.One, EnumTV_LevelStars.OneStar);
+                data.AddOrUpdateLevel(EnumTV_Spectrum.Sensibio, 4, 2, 20.25f, 200, EnumTV_GameLevel.Two, EnumTV_LevelStars.None);
+                CultureInfo culture = (CultureInfo)CultureInfo.InvariantCulture.Clone(), before = CultureInfo.CurrentCulture;
+                culture.NumberFormat.NumberDecimalSeparator = ",";
+                string times, staticTimes;
+                CultureInfo.CurrentCulture = culture;
+                try
+                {
+                    data.GetDataStreamInString_AWS(EnumTV_Spectrum.Sensibio, out _, out _, out _, out _, out _, out _, out times, out _, out _);
+                    TV_DatabaseGameData.GetDataStreamInString_AWS(data.GetSpectrumGameData(EnumTV_Spectrum.Sensibio), out _, out _, out _, out _, out _, out _, out staticTimes, out _, out _);
+                }
+                finally { CultureInfo.CurrentCulture = before; }
+                Assert.Equal(("12.5,20.25", "12.5,20.25"), (times, staticTimes));
+
+                // With the service stopped, a save (and the batch save) still answers: false.
+                s.StopService();
+                bool? saved = null, batch = null;
+                TV_Database.Instance.DB_SaveGameData("usuario", "drperez", "gama_1_data", score, "", ok => saved = ok);
+                BindingFlags field = BindingFlags.NonPublic | BindingFlags.Instance;
+                var api = (NGoogleApiPackage)typeof(TV_Database).GetField("mGoogleApi", field).GetValue(TV_Database.Instance);
+                var sheet = (NGoogle_Spreadsheet)typeof(TV_Database).GetField("mSpreadsheet", field).GetValue(TV_Database.Instance);
+                api.WebRequestSystem.CustomRequestToBD(new TV_WR_SaveBatchGameData(sheet, "usuario", "drperez", score, "", "", "", "", "", "", "", "", "", "", "", "", ok => batch = ok));
+                Assert.True(s.Until(() => saved != null && batch != null, true));
+                Assert.Equal((false, false), (saved.Value, batch.Value));
             }
         }
 
@@ -72,8 +106,21 @@ namespace Game.Tests
                 general.UserGameData = new[] { new dtTV_UserGameData { UserName = "drperez", TotalScore = 30, Spectrum_1 = local } };
                 NPersistence_Manager.Instance.General = general;
 
-                NPersistence_Manager.Instance.UpdateFromDatabaseInChunks(null);
+                // Asked before the database exists, the run starts once it does; its end is
+                // reported after every reply: 40 groups, doctors, visitors, configuration, the user.
+                FieldInfo instance = typeof(TV_Database).GetField("M_Instance", BindingFlags.NonPublic | BindingFlags.Static);
+                TV_Database database = TV_Database.Instance;
+                instance.SetValue(null, null);
+                string finished = null;
+                NPersistence_Manager.Instance.UpdateFromDatabaseInChunks(() =>
+                {
+                    NPersistence_General g = NPersistence_Manager.Instance.General;
+                    finished = string.Join(",", g.SpectrumQuestions.Sum(q => q.QuestionGroups.Count), g.Doctors.Length, g.Spectator.Length, g.InitialConfiguration.QuestionsByLevel, g.UserGameData[0].TotalScore);
+                });
+                instance.SetValue(null, database);
                 Assert.True(s.Until(() => s.Sheet("usuario").First(r => r[0] == "drperez")[1] == "70", true));
+                Assert.True(s.Until(() => finished != null, true));
+                Assert.Equal("40,4,1,6,70", finished);
 
                 dtTV_DBSpectrum merged = FromHex(s.Sheet("usuario").First(r => r[0] == "drperez")[2]);
                 Assert.Equal(50, merged.GetLevelGameData(EnumTV_GameLevel.One).Score);
